@@ -1,0 +1,11 @@
+namespace TorvoTo.InterfaceDrivers.Common
+{
+    /// <summary>
+    /// Selects which FD framing variant the adapter uses.
+    /// </summary>
+    public enum FDType
+    {
+        ISO,
+        NONISO
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Windows;
+using System.Windows.Data;
+
+namespace Driver.Converters
+{
+    public class HexConverter : IValueConverter
+    {
+        /// <summary>
+        /// Writes byte and uint values as uppercase hex with no padding, e.g. 10 becomes "A"; any
+        /// other type gives an empty string.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (value is byte)
+            {
+                byte Val = (byte)value;
+                return Val.ToString("X");
+            }
+            else if (value is UInt32)
+            {
+                uint Val = (uint)value;
+                return Val.ToString("X");
+            }
+
+            return String.Empty;
+        }
+
+        /// <summary>
+        /// Parses hex text with no "0x" prefix; input that does not parse becomes 0.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Always returns a uint, or a boxed int 0 on failure, whatever targetType asks for.
+            string Val = (string)value;
+            UInt32 RetVal;
+            if (UInt32.TryParse(Val, System.Globalization.NumberStyles.HexNumber, culture, out RetVal))
+                return RetVal;
+            else
+                return 0;
+        }
+    }
+}
