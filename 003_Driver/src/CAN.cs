@@ -167,6 +167,44 @@ namespace Driver
             return null;
         }
 
+        public void Connect(BaudRate baudRate)
+        {
+            Connect(new CanInterfaceConfig { BaudRate = (int)baudRate });
+        }
+
+        /// <summary>
+        /// Connects with CAN FD: the arbitration phase at baudRate, the data phase at
+        /// dataBaudRate bits per second.
+        /// </summary>
+        public void ConnectFD(BaudRate baudRate, int dataBaudRate)
+        {
+            Connect(new CanFDInterfaceConfig { BaudRate = (int)baudRate, DataPhaseBaudRate = dataBaudRate });
+        }
+
+        private void Connect(InterfaceConfigBase configuration)
+        {
+            try
+            {
+                this.port.Configuration = configuration;
+                this.port.Open();
+                this.port.Connect();
+            }
+            finally
+            {
+                InvokePropertyChanged(nameof(IsConnected));
+            }
+        }
+
+        public void StartChannel(int id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ReadStatus()
+        {
+
+        }
+
         public void Disconnect()
         {
             try
@@ -189,17 +227,17 @@ namespace Driver
 
         public void ReadHW()
         {
-            this.SendCommand(MessageID.ReadHW);
+            this.SendCommand(MessageID.READ_HW_INFO);
         }
 
         public void ReadSN()
         {
-            this.SendCommand(MessageID.ReadSN);
+            this.SendCommand(MessageID.READ_SN);
         }
 
         public void ReadSW()
         {
-            this.SendCommand(MessageID.ReadSW);
+            this.SendCommand(MessageID.READ_SW_INFO);
         }
 
         /// <summary>
@@ -212,7 +250,7 @@ namespace Driver
             List<byte> tmpData = new List<byte>(data);
             tmpData.Insert(0, bMid);
 
-            CanFrame cf = new CanFrame((int)Tx_ID, tmpData.ToArray(), 0);
+            CanFrame cf = new CanFrame((int)Tx_ID, tmpData.ToArray(), 0, 0);
             cf.IsExtended = IsIdExtended;
 
             AddTimer(mid);
@@ -234,7 +272,7 @@ namespace Driver
 
         public void SendData(int id, byte[] data)
         {
-            CanFrame cf = new CanFrame((int)id, data, 0);
+            CanFrame cf = new CanFrame((int)id, data, 0, 0);
             cf.IsExtended = IsIdExtended;
 
             if (port.TransmitFrame(cf, silent: false) != InterfaceResult.OK)
@@ -335,7 +373,7 @@ namespace Driver
             data = data + '\r';
             foreach (byte[] d in BuildFramesData(data))
             {
-                CanFrame cf = new CanFrame((int)Tx_ID, d, 0);
+                CanFrame cf = new CanFrame((int)Tx_ID, d, 0, 0);
                 port.TransmitFrame(cf, true);
             }
 
@@ -356,7 +394,7 @@ namespace Driver
 
             foreach (byte[] d in BuildFramesData(data))
             {
-                CanFrame cf = new CanFrame((int)Tx_ID, d, 0);
+                CanFrame cf = new CanFrame((int)Tx_ID, d, 0, 0);
                 port.TransmitFrame(cf, true);
             }
 

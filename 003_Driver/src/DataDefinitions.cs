@@ -76,6 +76,10 @@ namespace Driver
         /// Boot Up message
         /// </summary>
         BOOT_UP = 0x01,
+        /// <summary>
+        /// Tells the device to wait in its bootloader before booting the firmware
+        /// </summary>
+        DelayBoot = 0x02,
         #region System informations
         /// <summary>
         /// Request SN
@@ -298,6 +302,8 @@ namespace Driver
         RS232_460800 = 3,
         [Display(Name = "921600", ResourceType = typeof(RS232))]
         RS232_921600 = 4,
+        [Display(Name = "57600", ResourceType = typeof(RS232))]
+        RS232_57600 = 5,
 
         [Display(Name = "500K", ResourceType = typeof(CAN))]
         CAN_500K = 500000,

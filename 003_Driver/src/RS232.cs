@@ -202,21 +202,21 @@ namespace Driver
 
         public void ReadSN()
         {
-            Frame frame = new Frame(MessageID.GET_SERIAL_NUMBERS, new byte[0]);
+            Frame frame = new Frame(MessageID.READ_SN, new byte[0]);
             byte[] bytes = frame.GetBytes(IsLengthTwoBytes);
             serialPort.Write(bytes, 0, bytes.Length);
         }
 
         public void ReadHW()
         {
-            Frame frame = new Frame(MessageID.GET_HWVERSION, new byte[0]);
+            Frame frame = new Frame(MessageID.READ_HW_INFO, new byte[0]);
             byte[] bytes = frame.GetBytes(IsLengthTwoBytes);
             serialPort.Write(bytes, 0, bytes.Length);
         }
 
         public void ReadSW()
         {
-            Frame frame = new Frame(MessageID.GET_SWVERSION, new byte[0]);
+            Frame frame = new Frame(MessageID.READ_SW_INFO, new byte[0]);
             byte[] bytes = frame.GetBytes(IsLengthTwoBytes);
             serialPort.Write(bytes, 0, bytes.Length);
         }
