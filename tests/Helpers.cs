@@ -3,6 +3,10 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using TorvoTo._1000baseT1.Api.Connection.Ports;
+using TorvoTo._1000baseT1.Api.RequestMessages;
+using TorvoTo._1000baseT1.Api.ResponseMessages;
+using Xunit;
 
 // The virtual CAN bus is one per process: tests that use it must not run side by side.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -58,6 +62,16 @@ namespace Tests
                 throw new TimeoutException();
             }
             return item;
+        }
+
+        /// <summary>
+        /// Sends the request and takes the next message from the device, of the type expected.
+        /// </summary>
+        public static T Ask<T>(this IPort port, BlockingCollection<ResponseMessage> responses, RequestMessage request)
+            where T : ResponseMessage
+        {
+            request.SendTo(port);
+            return Assert.IsType<T>(responses.Next());
         }
     }
 }

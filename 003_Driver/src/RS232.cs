@@ -190,8 +190,8 @@ namespace Driver
                 serialPort.DiscardInBuffer();
                 serialPort.DiscardOutBuffer();
             }
-            cancellationTokenSource.Cancel();
-            parsingThread.Join();
+            cancellationTokenSource?.Cancel();
+            parsingThread?.Join();
             receivedData.Clear();
             serialPort.Close();
             ClearTimers();
