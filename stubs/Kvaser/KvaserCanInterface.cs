@@ -85,7 +85,8 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                 return InterfaceResult.InterfaceNotConnected;
             }
             IsConnected = false;
-            TerminateListener(true);
+            // Not waiting: the listener may be in a handler that waits for the caller's thread.
+            TerminateListener(false);
             return InterfaceResult.OK;
         }
 

@@ -1,4 +1,4 @@
-namespace _1000baseT1PcApp
+namespace TorvoTo._1000baseT1.PcApp.Misc
 {
     /// <summary>
     /// Item of the attachment event log.

@@ -491,6 +491,7 @@ namespace TorvoTo._1000baseT1.PcApp.Models
                         }
                     }
 
+                    DeviceStatusUpdateNeeded = Settings.Default.UpdateDeviceStatus;
                     RegisterContext.T1Device = Settings.Default.T1RegisterDevice;
                     RegisterContext.T1RegisterAddress = Settings.Default.T1RegisterIndex;
                     RegisterContext.T1000Register = Settings.Default.TRegisterIndex;

@@ -1,9 +1,10 @@
 using System;
-using _1000baseT1PcApp.Messages;
+using TorvoTo._1000baseT1.Api.Misc;
+using TorvoTo._1000baseT1.Api.ResponseMessages.CANCommunicationControl;
 
-namespace _1000baseT1PcApp
+namespace TorvoTo._1000baseT1.PcApp.Misc
 {
-    public class ReceiveFrameMessage
+    public class CanFrameMessageInfo
     {
         public string Id { get; }
         public string Direction { get; }
@@ -12,7 +13,7 @@ namespace _1000baseT1PcApp
         public string Data { get; }
         public string Flags { get; }
 
-        public ReceiveFrameMessage(int id, DirectionType direction, byte dlc, DateTime timestamp, byte[] data, bool extID, bool rtr, bool brs, bool esi, bool fdf)
+        public CanFrameMessageInfo(int id, DirectionType direction, byte dlc, DateTime timestamp, byte[] data, bool extID, bool rtr, bool brs, bool esi, bool fdf)
         {
             // Extended IDs print as 8 hex digits, standard ones as 3.
             Id = id.ToString(extID ? "X8" : "X3");
@@ -29,11 +30,25 @@ namespace _1000baseT1PcApp
         /// <summary>
         /// Error frames carry no ID, DLC or flags; those stay null or zero.
         /// </summary>
-        public ReceiveFrameMessage(DirectionType direction, DateTime timestamp, CANErrorType errorType)
+        public CanFrameMessageInfo(DirectionType direction, DateTime timestamp, CANErrorType errorType)
         {
             Direction = direction.ToString();
             Timestamp = timestamp.ToString("HH:mm:ss.ffff");
             Data = "Error frame: " + errorType.ToString();
+        }
+
+        /// <summary>
+        /// A frame on the device's channel; a transmitted one comes back as TX echo.
+        /// </summary>
+        public CanFrameMessageInfo(CanReceivedMessageResponseMessage message)
+            : this((int)message.CanID, message.Transmitted ? DirectionType.Tx : DirectionType.Rx, (byte)message.FrameData.Length,
+                  message.Timestamp, message.FrameData, message.ExtendedIDUsed, message.RTR, message.BRS, message.ESI, message.FDF)
+        {
+        }
+
+        public CanFrameMessageInfo(CanErrorFrameResponseMessage message)
+            : this(DirectionType.Rx, message.Timestamp, message.ErrorType)
+        {
         }
 
         public enum DirectionType
