@@ -15,7 +15,6 @@ using TorvoTo._1000baseT1.Api.ResponseMessages.CANCommunicationControl;
 using TorvoTo._1000baseT1.Api.ResponseMessages.DeviceConfiguration;
 using TorvoTo._1000baseT1.Api.ResponseMessages.ProductInformation;
 using TorvoTo._1000baseT1.Api.Utils;
-using TorvoTo.InterfaceDrivers.Kvaser;
 using Xunit;
 using InterfaceType = TorvoTo._1000baseT1.Api.Connection.InterfaceType;
 using BaudRate = Driver.BaudRate;
@@ -25,35 +24,31 @@ namespace Tests
 {
     public class ApiTests
     {
-        private static MediaConverter Programmed(MediaConverter device)
+        [Fact]
+        public void ConnectorReachesTheDeviceOverUsb()
         {
+            using var pty = new PtyPair();
+            using var device = MediaConverter.OverUsb(pty.B);
             device.SerialNumber = 0x00012345;
             device.HardwareVersion = new byte[] { 0x03, 0x01 };
             device.SoftwareMajor = 2;
             device.SoftwareMinor = 5;
             device.Override[0] = 1;
-            return device;
-        }
-
-        /// <summary>
-        /// Connects the connector's selected interface and collects what the device sends.
-        /// </summary>
-        private static (IPort Port, BlockingCollection<ResponseMessage> Responses) Connect(Connector connector)
-        {
+            var connector = new Connector(InterfaceType.USB, InterfaceType.CAN);
+            connector.SelectInterface(InterfaceType.USB);
+            var usb = Assert.IsType<USBConnectionInterface>(connector.SelectedConnectionInterface);
+            usb.SelectedConnection = new USB(pty.A);
+            usb.BaudRate = USBBaudRate._921600;
             var responses = new BlockingCollection<ResponseMessage>();
-            IPort connected = null;
-            connector.Connected += port =>
+            IPort port = null;
+            connector.Connected += connected =>
             {
-                connected = port;
+                port = connected;
                 port.ResponseMessageReceived += responses.Add;
             };
+
             connector.Connect();
             Assert.True(connector.IsConnected);
-            return (connected, responses);
-        }
-
-        private static void FirstReadsAreAnswered(IPort port, BlockingCollection<ResponseMessage> responses)
-        {
             Assert.Equal("00012345", port.Ask<ReadSerialNumberResponseMessage>(responses, new ReadSerialNumberRequestMessage()).SerialNumber);
             Assert.Equal("0301", port.Ask<ReadHardwareInfoResponseMessage>(responses, new ReadHardwareInfoRequestMessage()).HardwareNumber);
             var software = port.Ask<ReadSoftwareInfoResponseMessage>(responses, new ReadSoftwareInfoRequestMessage());
@@ -63,21 +58,6 @@ namespace Tests
             Assert.Equal(SpeedSelection.Speed100, configuration.SpeedSelection);
             Assert.Equal(MasterSlaveSelection.Master, configuration.MasterSlaveSelection);
             Assert.Equal(DeviceConfigurationStatus.Disabled, configuration.AutoNegotiation);
-        }
-
-        [Fact]
-        public void ConnectorReachesTheDeviceOverUsb()
-        {
-            using var pty = new PtyPair();
-            using var device = Programmed(MediaConverter.OverUsb(pty.B));
-            var connector = new Connector(InterfaceType.USB, InterfaceType.CAN);
-            connector.SelectInterface(InterfaceType.USB);
-            var usb = Assert.IsType<USBConnectionInterface>(connector.SelectedConnectionInterface);
-            usb.SelectedConnection = new USB(pty.A);
-            usb.BaudRate = USBBaudRate._921600;
-
-            var (port, responses) = Connect(connector);
-            FirstReadsAreAnswered(port, responses);
             var can = port.Ask<CanReadConfigurationResponseMessage>(responses, new CanReadConfigurationRequestMessage());
             Assert.Equal(CanArbitrationBaudRate._500K, can.ArbitrationBaudRate);
             Assert.Equal(CanDataBaudRate._2M, can.DataBaudRate);
@@ -87,26 +67,6 @@ namespace Tests
             connector.Disconnected += () => disconnected = true;
             connector.Disconnect();
             Assert.True(disconnected);
-            Assert.False(connector.IsConnected);
-        }
-
-        [Fact]
-        public void ConnectorReachesTheDeviceOverCan()
-        {
-            var connector = new Connector(InterfaceType.USB, InterfaceType.CAN);
-            connector.SelectInterface(InterfaceType.CAN);
-            var can = Assert.IsType<CANConnectionInterface>(connector.SelectedConnectionInterface);
-            Assert.Equal(KvaserInterfaceFactory.VirtualChannelCount, can.AvailableConnections.Count);
-            can.SelectConnection(can.AvailableConnections[0].PortName);
-            can.ArbitrationBaudRate = CanArbitrationBaudRate._1M;
-            using var device = Programmed(MediaConverter.OverCan(
-                new KvaserInterfaceFactory().GetInterfaces().Cast<KvaserCanInterface>().Last()));
-
-            var (port, responses) = Connect(connector);
-            Assert.IsType<TorvoTo._1000baseT1.Api.Connection.Ports.CAN>(port);
-            FirstReadsAreAnswered(port, responses);
-
-            connector.Disconnect();
             Assert.False(connector.IsConnected);
         }
 

@@ -84,7 +84,8 @@ namespace Tests
             var configuration = new DeviceConfigurationContext();
 
             connector.Connect();
-            var port = can.SelectedConnection;
+            var port = Assert.IsType<TorvoTo._1000baseT1.Api.Connection.Ports.CAN>(can.SelectedConnection);
+            Assert.True(connector.IsConnected);
             foreach (var request in new RequestMessage[] { new ReadSerialNumberRequestMessage(), new ReadHardwareInfoRequestMessage(), new ReadSoftwareInfoRequestMessage() })
             {
                 request.SendTo(port);
