@@ -119,7 +119,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
             }
 
             var sent = (CanFrame)frame;
-            long time = busClock.ElapsedTicks * 1_000_000 / Stopwatch.Frequency;
+            long time = (long)busClock.Elapsed.TotalMicroseconds;
             lock (busLock)
             {
                 foreach (var other in bus)
