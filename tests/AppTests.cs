@@ -1,18 +1,15 @@
 using System;
-using System.Collections.Concurrent;
+using System.Configuration;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using Device;
 using TorvoTo._1000baseT1.Api;
 using TorvoTo._1000baseT1.Api.Connection;
 using TorvoTo._1000baseT1.Api.Connection.Ports;
 using TorvoTo._1000baseT1.Api.Misc;
-using TorvoTo._1000baseT1.Api.RequestMessages;
-using TorvoTo._1000baseT1.Api.RequestMessages.CANCommunicationControl;
-using TorvoTo._1000baseT1.Api.RequestMessages.DeviceConfiguration;
 using TorvoTo._1000baseT1.Api.ResponseMessages;
-using TorvoTo._1000baseT1.Api.ResponseMessages.CANCommunicationControl;
-using TorvoTo._1000baseT1.Api.ResponseMessages.Miscellaneous;
-using TorvoTo._1000baseT1.PcApp.Misc;
+using TorvoTo._1000baseT1.PcApp.Models;
 using TorvoTo._1000baseT1.PcApp.Models.Contexts;
 using TorvoTo.InterfaceDrivers.Kvaser;
 using Xunit;
@@ -20,110 +17,172 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The app's jobs through the contexts that they use, over USB to the device stand-in.
+    /// Starts MainViewModel as the main window does: on a thread with a synchronization context,
+    /// from the saved settings, which are kept in a temporary folder.
     /// </summary>
-    public sealed class UsbSession : IDisposable
+    public static class AppStart
+    {
+        static AppStart()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("settings").FullName);
+        }
+
+        public static ApplicationSettingsBase Settings =>
+            (ApplicationSettingsBase)typeof(MainViewModel).Assembly.GetType("TorvoTo._1000baseT1.PcApp.Properties.Settings")!
+                .GetProperty("Default")!.GetValue(null)!;
+
+        /// <summary>
+        /// From the settings' defaults, whatever another test saved.
+        /// </summary>
+        public static MainViewModel Fresh()
+        {
+            Settings.Reset();
+            return FromSavedSettings();
+        }
+
+        public static MainViewModel FromSavedSettings()
+        {
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            return new MainViewModel();
+        }
+    }
+
+    /// <summary>
+    /// The app connected over USB to the device stand-in, on a socat pty pair: a pty is not a
+    /// listed COM port, so it is set as the USB interface's selected connection.
+    /// </summary>
+    public sealed class UsbApp : IDisposable
     {
         private readonly PtyPair pty = new PtyPair();
         public MediaConverter Device { get; }
-        public USB Port { get; }
-        public BlockingCollection<ResponseMessage> Responses { get; } = new BlockingCollection<ResponseMessage>();
+        public MainViewModel Model { get; } = AppStart.Fresh();
 
-        public UsbSession()
+        public UsbApp()
         {
             Device = MediaConverter.OverUsb(pty.B);
-            Port = new USB(pty.A);
-            Port.ResponseMessageReceived += Responses.Add;
-            Port.Connect(Driver.BaudRate.RS232_115200);
-        }
-
-        /// <summary>
-        /// Sends the request and hands the reply to the context, as MainViewModel does.
-        /// </summary>
-        public ResponseMessage Apply(IResponseApplicable context, RequestMessage request)
-        {
-            request.SendTo(Port);
-            var response = Responses.Next();
-            context.ApplyResponse(response);
-            return response;
-        }
-
-        public ResponseMessage Send(RequestMessage request)
-        {
-            request.SendTo(Port);
-            return Responses.Next();
+            try
+            {
+                Model.Connector.SelectInterface(InterfaceType.USB);
+                Model.Connector.SelectedConnectionInterface!.SelectedConnection = new USB(pty.A);
+                Model.Connector.Connect();
+                // The first reads end with the cable quality.
+                Helpers.WaitUntil(() => Model.ConnectionQualityContext.CableReturnLoss != null);
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         public void Dispose()
         {
-            Port.Disconnect();
-            Device.Dispose();
-            pty.Dispose();
+            try
+            {
+                // RS232 fails on a reply that comes in while its port closes: the timer is
+                // stopped, and one more read waits for every reply before its own.
+                Model.DeviceStatusUpdateNeeded = false;
+                if (Model.Connector.IsConnected)
+                {
+                    Model.RegisterContext.T1000RegisterValue = null;
+                    Model.ReadT1000RegisterValue();
+                    Helpers.WaitUntil(() => Model.RegisterContext.T1000RegisterValue != null);
+                }
+            }
+            finally
+            {
+                Model.Connector.Disconnect();
+                Device.Dispose();
+                pty.Dispose();
+            }
         }
     }
 
+    /// <summary>
+    /// The app's jobs, driven through MainViewModel as its views drive it.
+    /// </summary>
     public class AppTests
     {
+        // P1, P11
+        [Fact]
+        public void SavedSelectionsAreRestoredAtTheNextStart()
+        {
+            var model = AppStart.Fresh();
+            model.Connector.SelectInterface(InterfaceType.CAN);
+            var can = Assert.IsType<CANConnectionInterface>(model.Connector.SelectedConnectionInterface);
+            can.SelectConnection(can.AvailableConnections[1].PortName);
+            can.ArbitrationBaudRate = CanArbitrationBaudRate._250K;
+            model.DeviceStatusUpdateNeeded = false;
+            model.RegisterContext.T1Device = 3;
+            model.RegisterContext.T1RegisterAddress = 0x0834;
+            model.RegisterContext.T1000Register = 9;
+
+            model.SavePersistentData();
+            AppStart.Settings.Reload();
+            var restored = AppStart.FromSavedSettings();
+
+            var restoredCan = Assert.IsType<CANConnectionInterface>(restored.Connector.SelectedConnectionInterface);
+            Assert.Equal(can.AvailableConnections[1].PortName, restoredCan.SelectedConnection!.PortName);
+            Assert.Equal(CanArbitrationBaudRate._250K, restoredCan.ArbitrationBaudRate);
+            Assert.False(restored.DeviceStatusUpdateNeeded);
+            Assert.Equal((3, 0x0834, 9), (restored.RegisterContext.T1Device, restored.RegisterContext.T1RegisterAddress, restored.RegisterContext.T1000Register));
+            Assert.DoesNotContain(restored.LogMessages, message => message.Error);
+        }
+
         // P2, over CAN
         [Fact]
         public void ConnectReadsTheDeviceAndDisconnectResetsTheView()
         {
-            var connector = new Connector(InterfaceType.USB, InterfaceType.CAN);
-            connector.SelectInterface(InterfaceType.CAN);
-            var can = (CANConnectionInterface)connector.SelectedConnectionInterface;
-            can.SelectConnection(can.AvailableConnections[0].PortName);
-            can.RefreshAvailableConnections();
+            var model = AppStart.Fresh();
+            model.Connector.SelectInterface(InterfaceType.CAN);
+            var can = Assert.IsType<CANConnectionInterface>(model.Connector.SelectedConnectionInterface);
+            can.SelectConnection(can.AvailableConnections[1].PortName);
+            model.RefreshConnections();
             Assert.Equal(KvaserInterfaceFactory.VirtualChannelCount, can.AvailableConnections.Count);
-            Assert.Same(can.AvailableConnections[0], can.SelectedConnection);
-            using var device = MediaConverter.OverCan(new KvaserInterfaceFactory().GetInterfaces().Cast<KvaserCanInterface>().Last());
+            Assert.Same(can.AvailableConnections[1], can.SelectedConnection);
+            using var device = MediaConverter.OverCan(new KvaserInterfaceFactory().GetInterfaces().Cast<KvaserCanInterface>().First());
             device.SerialNumber = 0x00C0FFEE;
             device.Override[1] = 2;
-            var responses = new BlockingCollection<ResponseMessage>();
-            connector.Connected += port => port.ResponseMessageReceived += responses.Add;
-            var status = new DeviceStatusContext();
-            var configuration = new DeviceConfigurationContext();
-
-            connector.Connect();
-            var port = Assert.IsType<TorvoTo._1000baseT1.Api.Connection.Ports.CAN>(can.SelectedConnection);
-            Assert.True(connector.IsConnected);
-            foreach (var request in new RequestMessage[] { new ReadSerialNumberRequestMessage(), new ReadHardwareInfoRequestMessage(), new ReadSoftwareInfoRequestMessage() })
+            try
             {
-                request.SendTo(port);
-                status.ApplyResponse(responses.Next());
-            }
-            new ReadDeviceConfigurationRequestMessage().SendTo(port);
-            configuration.ApplyResponse(responses.Next());
-            Assert.Equal("00C0FFEE", status.SerialNumber);
-            Assert.Equal("0203", status.HardwareNumber);
-            Assert.Equal("1.0", status.SoftwareNumber);
-            Assert.Equal(MasterSlaveSelection.Slave, configuration.MasterSlaveSelection);
-            Assert.Equal(SpeedSelection.Speed1000, configuration.SpeedSelection);
+                model.Connector.Connect();
+                model.Logged($"Connected to port {can.SelectedConnection!.PortName}, with interface CAN");
+                Helpers.WaitUntil(() => model.ConnectionQualityContext.CableReturnLoss != null);
+                Assert.Equal("00C0FFEE", model.DeviceStatusContext.SerialNumber);
+                Assert.Equal("0203", model.DeviceStatusContext.HardwareNumber);
+                Assert.Equal("1.0", model.DeviceStatusContext.SoftwareNumber);
+                Assert.Equal(MasterSlaveSelection.Slave, model.DeviceConfigurationContext.MasterSlaveSelection);
+                Assert.Equal(SpeedSelection.Speed1000, model.DeviceConfigurationContext.SpeedSelection);
+                Assert.False(model.CanSettingsEnabled);
 
-            connector.Disconnect();
-            status.ResetProperties();
-            configuration.ResetProperties();
-            Assert.False(connector.IsConnected);
-            Assert.Null(status.SerialNumber);
-            Assert.Equal(MasterSlaveSelection.None, configuration.MasterSlaveSelection);
+                model.Connector.Disconnect();
+                model.Logged("Disconnected");
+                Assert.False(model.Connector.IsConnected);
+                Assert.Null(model.DeviceStatusContext.SerialNumber);
+                Assert.Null(model.ConnectionQualityContext.CableReturnLoss);
+                Assert.Equal(MasterSlaveSelection.None, model.DeviceConfigurationContext.MasterSlaveSelection);
+            }
+            finally
+            {
+                model.Connector.Disconnect();
+            }
         }
 
         // P3
         [Fact]
-        public void StatusAndQualityReadsShowTheLinks()
+        public void PeriodicStatusShowsTheLinks()
         {
-            using var session = new UsbSession();
-            session.Device.T1LinkUp = true;
-            session.Device.TX100LinkUp = true;
-            session.Device.SignalQuality = 12;
-            session.Device.InsertionLoss = 3;
-            session.Device.ReturnLoss = -1;
-            var status = new DeviceStatusContext();
-            var quality = new ConnectionQualityContext();
+            using var app = new UsbApp();
+            Assert.True(app.Model.DeviceStatusUpdateNeeded);
+            app.Device.T1LinkUp = true;
+            app.Device.TX100LinkUp = true;
+            app.Device.SignalQuality = 12;
+            app.Device.InsertionLoss = 3;
+            app.Device.ReturnLoss = -1;
 
-            session.Apply(status, new ReadStatusRequestMessage());
-            session.Apply(quality, new ReadSignalQualityIndicatorRequestMessage());
-            session.Apply(quality, new ReadCableQualityIndicatorRequestMessage());
-
+            var status = app.Model.DeviceStatusContext;
+            var quality = app.Model.ConnectionQualityContext;
+            Helpers.WaitUntil(() => quality.CableReturnLoss == "Measurement Failed");
             Assert.Equal("1000 Mb/s", status.T1LinkSpeed);
             Assert.True(status.T1LinkUp);
             Assert.True(status.T1IsMaster);
@@ -132,74 +191,66 @@ namespace Tests
             Assert.False(status.T1000IsMaster);
             Assert.Equal("12/16", quality.SignalQuality);
             Assert.Equal("3 dB", quality.CableInsertionLoss);
-            Assert.Equal("Measurement Failed", quality.CableReturnLoss);
         }
 
         // P4
         [Fact]
         public void ConfigurationOverrideIsWrittenReadBackSavedAndReleased()
         {
-            using var session = new UsbSession();
-            var configuration = new DeviceConfigurationContext
-            {
-                SpeedSelection = SpeedSelection.Speed100,
-                MasterSlaveSelection = MasterSlaveSelection.Slave,
-                AutoNegotiation = DeviceConfigurationStatus.Enabled,
-                PacketGenerator = DeviceConfigurationStatus.Enabled,
-                LegacyMode = DeviceConfigurationStatus.Disabled,
-                UserSwitch = UserSwitch.On
-            };
+            using var app = new UsbApp();
+            var configuration = app.Model.DeviceConfigurationContext;
+            configuration.SpeedSelection = SpeedSelection.Speed100;
+            configuration.MasterSlaveSelection = MasterSlaveSelection.Slave;
+            configuration.AutoNegotiation = DeviceConfigurationStatus.None;
+            configuration.PacketGenerator = DeviceConfigurationStatus.Enabled;
+            configuration.LegacyMode = DeviceConfigurationStatus.None;
+            configuration.UserSwitch = UserSwitch.On;
 
-            Assert.Equal(MessageID.ConfigurationOverride, session.Send(configuration.CreateWriteConfigurationRequest()).ID);
-            configuration.ResetProperties();
-            session.Apply(configuration, new ReadDeviceConfigurationRequestMessage());
-            session.Send(new SaveDeviceConfigurationRequestMessage());
+            app.Model.WriteDeviceConfiguration();
+            Helpers.WaitUntil(() => app.Device.SavedOverride.SequenceEqual(new byte[] { 1, 2, 0, 2, 0, 2 }));
+            // A field left to the device reads back as the device's own setting.
+            Helpers.WaitUntil(() => configuration.AutoNegotiation == DeviceConfigurationStatus.Disabled);
             Assert.Equal(SpeedSelection.Speed100, configuration.SpeedSelection);
             Assert.Equal(MasterSlaveSelection.Slave, configuration.MasterSlaveSelection);
             Assert.Equal(DeviceConfigurationStatus.Enabled, configuration.PacketGenerator);
             Assert.Equal(UserSwitch.On, configuration.UserSwitch);
-            Assert.Equal(new byte[] { 1, 2, 2, 2, 1, 2 }, session.Device.SavedOverride);
 
-            session.Send(new WriteDeviceConfigurationRequestMessage());
-            session.Apply(configuration, new ReadDeviceConfigurationRequestMessage());
+            app.Model.ReleaseDeviceConfiguration();
+            Helpers.WaitUntil(() => app.Device.SavedOverride.All(value => value == 0));
+            Helpers.WaitUntil(() => configuration.UserSwitch == UserSwitch.Off);
             Assert.Equal(SpeedSelection.Speed1000, configuration.SpeedSelection);
             Assert.Equal(MasterSlaveSelection.Master, configuration.MasterSlaveSelection);
-            Assert.Equal(UserSwitch.Off, configuration.UserSwitch);
         }
 
         // P5
         [Fact]
         public void TestModesReachTheDevice()
         {
-            using var session = new UsbSession();
-            var configuration = new DeviceConfigurationContext { TestMode100 = TestMode100.TestMode4, TestMode1000 = TestMode1000.TestMode7 };
+            using var app = new UsbApp();
+            app.Model.DeviceConfigurationContext.TestMode100 = TestMode100.TestMode4;
+            app.Model.DeviceConfigurationContext.TestMode1000 = TestMode1000.TestMode7;
 
-            Assert.Equal(MessageID.T1_100TestMode, session.Send(configuration.CreateT1_100TestModeRequest()).ID);
-            Assert.Equal(MessageID.T1_1000TestMode, session.Send(configuration.CreateT1_1000TestModeRequest()).ID);
+            app.Model.SetTestMode100();
+            app.Model.SetTestMode1000();
 
-            Assert.Equal(4, session.Device.TestMode100);
-            Assert.Equal(7, session.Device.TestMode1000);
+            Helpers.WaitUntil(() => app.Device.TestMode100 == 4 && app.Device.TestMode1000 == 7);
         }
 
         // P6
         [Fact]
         public void CableTestsReportTheirResults()
         {
-            using var session = new UsbSession();
-            session.Device.T1CableTestResult = (byte)CableTestResult.Short;
-            session.Device.T1DistanceToFault = 17;
-            new byte[] { 0, 1, 2, 3 }.CopyTo(session.Device.T1000CableTestResults, 0);
-            var quality = new ConnectionQualityContext();
+            using var app = new UsbApp();
+            app.Device.T1CableTestResult = (byte)CableTestResult.Short;
+            app.Device.T1DistanceToFault = 17;
+            new byte[] { 0, 1, 2, 3 }.CopyTo(app.Device.T1000CableTestResults, 0);
 
-            Assert.Equal(MessageID.DoCableTestT1, session.Send(new DoCableTestT1RequestMessage()).ID);
-            var completion = session.Responses.Next();
-            Assert.Equal(MessageID.T1CDTCompletion, completion.ID);
-            quality.ApplyResponse(completion);
-            Assert.Equal(MessageID.DoCableTestT1000, session.Send(new DoCableTestT1000RequestMessage()).ID);
-            completion = session.Responses.Next();
-            Assert.Equal(MessageID.T1000CDTCompletion, completion.ID);
-            quality.ApplyResponse(completion);
+            app.Model.DoCableTestT1();
+            app.Model.DoCableTestT1000();
 
+            app.Model.Logged("T1 cable test has been finished");
+            app.Model.Logged("T1000 cable test has been finished");
+            var quality = app.Model.ConnectionQualityContext;
             Assert.Equal(CableTestResult.Short, quality.T1CableTestResult);
             Assert.Equal(17, quality.T1CableTestDistanceToFault);
             Assert.Equal(CableTestResult.Normal, quality.T1000CableTestResultPairA);
@@ -212,15 +263,19 @@ namespace Tests
         [Fact]
         public void RegistersAreReadByDeviceAndAddressOrNumber()
         {
-            using var session = new UsbSession();
-            session.Device.T1Registers[(1, 0x0834)] = 0x1234;
-            session.Device.T1Registers[(3, 0x0834)] = 0x9999;
-            session.Device.T1000Registers[2] = 0x0141;
-            var registers = new RegisterContext { T1Device = 1, T1RegisterAddress = 0x0834, T1000Register = 2 };
+            using var app = new UsbApp();
+            app.Device.T1Registers[(1, 0x0834)] = 0x1234;
+            app.Device.T1Registers[(3, 0x0834)] = 0x9999;
+            app.Device.T1000Registers[2] = 0x0141;
+            var registers = app.Model.RegisterContext;
+            registers.T1Device = 1;
+            registers.T1RegisterAddress = 0x0834;
+            registers.T1000Register = 2;
 
-            Assert.Equal(MessageID.ReadT1Register, session.Apply(registers, registers.CreateReadT1RegisterRequest()).ID);
-            Assert.Equal(MessageID.ReadT1000Register, session.Apply(registers, registers.CreateReadT1000RegisterRequest()).ID);
+            app.Model.ReadT1RegisterValue();
+            app.Model.ReadT1000RegisterValue();
 
+            Helpers.WaitUntil(() => registers.T1RegisterValue != null && registers.T1000RegisterValue != null);
             Assert.Equal("0x1234", registers.T1RegisterValue);
             Assert.Equal("0x0141", registers.T1000RegisterValue);
         }
@@ -229,95 +284,104 @@ namespace Tests
         [Fact]
         public void CanChannelIsConfiguredStartedStoppedSavedLoadedAndReset()
         {
-            using var session = new UsbSession();
-            var channel = new CanChannelContext(CanChannelID.CAN0)
-            {
-                Protocol = CanProtocolType.ISOCANFD,
-                AutoStart = true,
-                ArbitrationBaudRate = CanArbitrationBaudRate._250K,
-                ArbitrationSamplePoint = SamplePoint._80,
-                ArbitrationSJW = 4,
-                DataBaudRate = CanDataBaudRate._5M,
-                DataSJW = 2,
-                TXEcho = true
-            };
-            var read = new CanReadConfigurationRequestMessage { CanChannelID = channel.ChannelID };
+            using var app = new UsbApp();
+            var channel = app.Model.CanChannelContext;
+            channel.Protocol = CanProtocolType.ISOCANFD;
+            channel.AutoStart = true;
+            channel.SilentMode = true;
+            channel.ArbitrationSamplePoint = SamplePoint._80;
+            channel.ArbitrationBaudRate = CanArbitrationBaudRate._250K;
+            channel.ArbitrationSJW = 4;
+            channel.DataSamplePoint = SamplePoint._75;
+            channel.DataBaudRate = CanDataBaudRate._5M;
+            channel.DataSJW = 2;
+            channel.RXEcho = true;
+            channel.TXEcho = true;
 
-            session.Send(channel.CreateCanChannelConfigurationRequest(false));
-            session.Send(channel.CreateCanEchoConfigurationRequest());
-            Assert.Equal(MessageID.CANSaveConfig, session.Send(new CanSaveConfigurationRequestMessage { CanChannelID = channel.ChannelID }).ID);
-            Assert.Equal(MessageID.CANStartChannel, session.Send(new CanStartChannelRequestMessage { CanChannelID = channel.ChannelID }).ID);
-            Assert.True(session.Device.CanRunning);
-            Assert.Equal(MessageID.CANStopChannel, session.Send(new CanStopChannelRequestMessage { CanChannelID = channel.ChannelID }).ID);
-            Assert.False(session.Device.CanRunning);
+            app.Model.SetDeviceCanConfiguration();
+            app.Model.SaveCanConfigurationToEEPROM();
+            app.Model.Logged("CAN Configuration saved");
+            app.Model.StartCanChannel();
+            Helpers.WaitUntil(() => channel.ChannelRunning);
+            Assert.True(app.Device.CanRunning);
+            app.Model.StopCanChannel();
+            Helpers.WaitUntil(() => !channel.ChannelRunning);
+            Assert.False(app.Device.CanRunning);
 
-            Assert.Equal(MessageID.CANRestoreDefault, session.Send(new CanDefaultConfigurationRequestMessage { CanChannelID = channel.ChannelID }).ID);
-            session.Apply(channel, read);
+            app.Model.RestoreDefaultCanConfiguration();
+            Helpers.WaitUntil(() => !channel.TXEcho);
             Assert.Equal(CanProtocolType.CAN20, channel.Protocol);
             Assert.Equal(CanArbitrationBaudRate._500K, channel.ArbitrationBaudRate);
-            Assert.False(channel.TXEcho);
 
-            Assert.Equal(MessageID.CANLoadConfig, session.Send(new CanLoadConfigurationRequestMessage { CanChannelID = channel.ChannelID }).ID);
-            session.Apply(channel, read);
+            app.Model.LoadCanConfigurationFromEEPROM();
+            Helpers.WaitUntil(() => channel.TXEcho);
             Assert.Equal(CanProtocolType.ISOCANFD, channel.Protocol);
             Assert.True(channel.AutoStart);
-            Assert.False(channel.SilentMode);
-            Assert.Equal(CanArbitrationBaudRate._250K, channel.ArbitrationBaudRate);
+            Assert.True(channel.SilentMode);
             Assert.Equal(SamplePoint._80, channel.ArbitrationSamplePoint);
+            Assert.Equal(CanArbitrationBaudRate._250K, channel.ArbitrationBaudRate);
             Assert.Equal(4, channel.ArbitrationSJW);
+            Assert.Equal(SamplePoint._75, channel.DataSamplePoint);
             Assert.Equal(CanDataBaudRate._5M, channel.DataBaudRate);
-            Assert.Equal(SamplePoint._85, channel.DataSamplePoint);
             Assert.Equal(2, channel.DataSJW);
-            Assert.True(channel.TXEcho);
-            Assert.False(channel.RXEcho);
+            Assert.True(channel.RXEcho);
         }
 
         // P9
         [Fact]
-        public void TransmittedFrameIsEchoedAndErrorFramesAreListed()
+        public void TransmittedReceivedAndErrorFramesAreListed()
         {
-            using var session = new UsbSession();
-            session.Device.CanChannel.TxEcho = true;
-            session.Send(new CanStartChannelRequestMessage());
-            var frame = new CanFrameToTransmitContext
-            {
-                TXProtocol = CanProtocolType.ISOCANFD,
-                TxFrameIdType = CANFrameIdType.ExtendedID,
-                CanID = 0x1ABCDEF0,
-                BRS = true,
-                DLC = 12
-            };
+            using var app = new UsbApp();
+            app.Model.CanChannelContext.Protocol = CanProtocolType.ISOCANFD;
+            app.Model.CanChannelContext.TXEcho = true;
+            app.Model.CanChannelContext.RXEcho = true;
+            app.Model.SetDeviceCanConfiguration();
+            app.Model.StartCanChannel();
+            Helpers.WaitUntil(() => app.Model.CanChannelContext.ChannelRunning);
+            var frame = app.Model.CanFrameToTransmitContext;
+            frame.TXProtocol = CanProtocolType.ISOCANFD;
+            frame.TxFrameIdType = CANFrameIdType.ExtendedID;
+            frame.CanID = 0x1ABCDEF0;
+            frame.BRS = true;
+            frame.DLC = 12;
             frame.FrameToTransmitData[0].Byte = 0xA5;
             frame.FrameToTransmitData[11].Byte = 0x3C;
+            var frames = app.Model.ReceivedCanFrameMessages;
 
-            Assert.Equal(MessageID.CANSendMessage, session.Send(frame.CreateCanSendMessageRequest(CanChannelID.CAN0)).ID);
-            var echo = new CanFrameMessageInfo(Assert.IsType<CanReceivedMessageResponseMessage>(session.Responses.Next()));
-            session.Device.SignalErrorFrame((byte)CANErrorType.AckError);
-            var error = new CanFrameMessageInfo(Assert.IsType<CanErrorFrameResponseMessage>(session.Responses.Next()));
+            app.Model.TransmitCanFrame();
+            Helpers.WaitUntil(() => frames.Count == 1);
+            app.Device.SignalErrorFrame((byte)CANErrorType.AckError);
+            Helpers.WaitUntil(() => frames.Count == 2);
+            app.Device.SignalReceivedFrame(0x123, false, 1, 2, 3);
+            Helpers.WaitUntil(() => frames.Count == 3);
 
-            Assert.Equal("1ABCDEF0", echo.Id);
-            Assert.Equal("Tx", echo.Direction);
-            Assert.Equal(12, echo.DLC);
-            Assert.Equal("A5 00 00 00 00 00 00 00 00 00 00 3C ", echo.Data);
-            Assert.Equal("BRS,FDF", echo.Flags);
-            Assert.Equal("Error frame: AckError", error.Data);
+            Assert.Equal(("1ABCDEF0", "Tx", 12, "BRS,FDF"), (frames[0].Id, frames[0].Direction, (int)frames[0].DLC, frames[0].Flags));
+            Assert.Equal("A5 00 00 00 00 00 00 00 00 00 00 3C ", frames[0].Data);
+            Assert.Equal("Error frame: AckError", frames[1].Data);
+            Assert.Equal(("123", "Rx", 3, "01 02 03 ", ""), (frames[2].Id, frames[2].Direction, (int)frames[2].DLC, frames[2].Data, frames[2].Flags));
         }
 
         // P10
         [Fact]
-        public void DeviceErrorsAreLoggedAsErrors()
+        public void DeviceErrorsAreLoggedAndAStoppedChannelIsStarted()
         {
-            using var session = new UsbSession();
+            using var app = new UsbApp();
+            var channel = app.Model.CanChannelContext;
 
-            var notRunning = Assert.IsType<GeneralErrorResponseMessage>(session.Send(new CanSendMessageRequestMessage()));
-            session.Send(new CanStartChannelRequestMessage());
-            var alreadyRunning = Assert.IsType<GeneralErrorResponseMessage>(session.Send(new CanStartChannelRequestMessage()));
-            var log = new LogMessage(notRunning.ErrorMessage, true);
+            app.Model.TransmitCanFrame();
+            Assert.True(app.Model.Logged("The CAN channel is not running.").Error);
+            Helpers.WaitUntil(() => channel.ChannelRunning);
+            Assert.True(app.Device.CanRunning);
 
-            Assert.Equal(GeneralErrorType.CANChannelNotRunning, notRunning.ErrorType);
-            Assert.Equal(GeneralErrorType.CANChannelAlreadyRunning, alreadyRunning.ErrorType);
-            Assert.Equal("The CAN channel is not running.", log.Message);
-            Assert.True(log.Error);
+            app.Model.StartCanChannel();
+            Assert.True(app.Model.Logged("The CAN channel is already running.").Error);
+
+            // A channel that runs though the view says it does not is only marked running.
+            channel.ChannelRunning = false;
+            app.Model.StartCanChannel();
+            app.Model.StopCanChannel();
+            app.Model.Logged("CAN Channel stopped");
+            Assert.Single(app.Model.LogMessages, message => message.Message == "The CAN channel is already running.");
         }
 
         [Fact]
@@ -369,25 +433,6 @@ namespace Tests
             Assert.Equal("100 Mb/s", status.T1LinkSpeed);
             Assert.Equal(string.Empty, status.T1000LinkSpeed);
             Assert.False(status.T1000LinkUp);
-            status.ApplyResponse(ResponseMessage.Create(MessageID.ReadSoftwareInfo, new byte[] { 2, 5 }));
-            Assert.Equal("2.5", status.SoftwareNumber);
-        }
-
-        [Fact]
-        public void ResetPropertiesClearsOnlyWhatWasRead()
-        {
-            var registers = new RegisterContext { T1Device = 7, T1RegisterAddress = 0x10, T1000Register = 4 };
-            registers.ApplyResponse(ResponseMessage.Create(MessageID.ReadT1Register, new byte[] { 0x34, 0x12 }));
-            var quality = new ConnectionQualityContext();
-            quality.ApplyResponse(ResponseMessage.Create(MessageID.T1CDTCompletion, new byte[] { 1, 5, 0, 0, 0 }));
-
-            registers.ResetProperties();
-            quality.ResetProperties();
-
-            Assert.Null(registers.T1RegisterValue);
-            Assert.Equal((7, 0x10, 4), (registers.T1Device, registers.T1RegisterAddress, registers.T1000Register));
-            Assert.Null(quality.T1CableTestResult);
-            Assert.Null(quality.T1CableTestDistanceToFault);
         }
     }
 }

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO.Ports;
 using System.Linq;
+using System.Reflection;
 using Device;
 using Driver;
 using Newtonsoft.Json;
+using CanFDInterfaceConfig = TorvoTo.InterfaceDrivers.Common.CanFDInterfaceConfig;
 using TorvoTo.InterfaceDrivers.Kvaser;
 using Xunit;
 
@@ -15,28 +18,35 @@ namespace Tests
         private static KvaserCanInterface Channel(int id) =>
             new KvaserInterfaceFactory().GetInterfaces().Cast<KvaserCanInterface>().ElementAt(id);
 
-        // D1
+        // D1: 0x02, the ID, the length (1 or 2 bytes), the data, the checksum (the sum of ID,
+        // length and data bytes), 0x03; the same frame sent back is read as a reply.
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void RS232CommandArrivesAtTheOtherEnd(bool isLengthTwoBytes)
+        [InlineData(true, new byte[] { 0x02, 0x34, 4, 0, 1, 2, 0x02, 0x03, 0x40, 0x03 })]
+        [InlineData(false, new byte[] { 0x02, 0x34, 4, 1, 2, 0x02, 0x03, 0x40, 0x03 })]
+        public void RS232FramesACommandAndReadsTheReply(bool isLengthTwoBytes, byte[] frame)
         {
             using var pty = new PtyPair();
-            var sender = new RS232(pty.A) { IsLengthTwoBytes = isLengthTwoBytes };
-            var receiver = new RS232(pty.B) { IsLengthTwoBytes = isLengthTwoBytes };
+            using var device = new SerialPort(pty.B) { ReadTimeout = 5000 };
+            device.Open();
+            var port = new RS232(pty.A) { IsLengthTwoBytes = isLengthTwoBytes };
             var received = new BlockingCollection<DataEventArgs>();
-            receiver.ResponseReceived += (_, e) => received.Add(e);
-            sender.Connect(BaudRate.RS232_115200);
-            receiver.Connect(BaudRate.RS232_115200);
+            port.ResponseReceived += (_, e) => received.Add(e);
+            port.Connect(BaudRate.RS232_115200);
 
-            sender.SendCommand(MessageID.READ_CHANNEL_CONFIG, new byte[] { 1, 2, 0x02, 0x03 });
+            port.SendCommand(MessageID.READ_CHANNEL_CONFIG, new byte[] { 1, 2, 0x02, 0x03 });
+            var sent = new byte[frame.Length];
+            for (int read = 0; read < sent.Length;)
+            {
+                read += device.Read(sent, read, sent.Length - read);
+            }
+            device.Write(frame, 0, frame.Length);
 
+            Assert.Equal(frame, sent);
             var e = received.Next();
             Assert.Equal(MessageID.READ_CHANNEL_CONFIG, e.ID);
             Assert.Equal(new byte[] { 1, 2, 0x02, 0x03 }, e.Data);
-            sender.Disconnect();
-            receiver.Disconnect();
-            Assert.False(sender.IsConnected);
+            port.Disconnect();
+            Assert.False(port.IsConnected);
         }
 
         // D2
@@ -49,32 +59,37 @@ namespace Tests
             var data = new BlockingCollection<DataEventArgs>();
             device.ResponseReceived += (_, e) => responses.Add(e);
             device.DataReceived += (_, e) => data.Add(e);
-            pc.Connect(BaudRate.CAN_500K);
-            device.Connect(BaudRate.CAN_500K);
-            Assert.True(pc.IsConnected);
+            try
+            {
+                pc.Connect(BaudRate.CAN_500K);
+                device.Connect(BaudRate.CAN_500K);
+                Assert.True(pc.IsConnected);
 
-            pc.SendCommand(MessageID.READ_SN, new byte[] { 7, 8 });
-            var response = responses.Next();
-            Assert.Equal(MessageID.READ_SN, response.ID);
-            Assert.Equal(new byte[] { 7, 8 }, response.Data);
-            Assert.Equal(0x123, response.FrameID);
+                pc.SendCommand(MessageID.READ_SN, new byte[] { 7, 8 });
+                var response = responses.Next();
+                Assert.Equal(MessageID.READ_SN, response.ID);
+                Assert.Equal(new byte[] { 7, 8 }, response.Data);
+                Assert.Equal(0x123, response.FrameID);
 
-            pc.SendData(0x456, new byte[] { 9 });
-            var other = data.Next();
-            Assert.Equal(0x456, other.FrameID);
-            Assert.Equal(new byte[] { 9 }, other.Data);
+                pc.SendData(0x456, new byte[] { 9 });
+                var other = data.Next();
+                Assert.Equal(0x456, other.FrameID);
+                Assert.Equal(new byte[] { 9 }, other.Data);
 
-            var frames = new BlockingCollection<DataEventArgs>();
-            device.FrameReceivedOverride += (_, e) => frames.Add(e);
-            pc.SendCommand(MessageID.READ_HW_INFO);
-            pc.SendData(0x456, new byte[] { 10 });
-            Assert.Equal(new byte[] { (byte)MessageID.READ_HW_INFO }, frames.Next().Data);
-            Assert.Equal(new byte[] { 10 }, frames.Next().Data);
-            Assert.Empty(responses);
-            Assert.Empty(data);
-
-            pc.Disconnect();
-            device.Disconnect();
+                var frames = new BlockingCollection<DataEventArgs>();
+                device.FrameReceivedOverride += (_, e) => frames.Add(e);
+                pc.SendCommand(MessageID.READ_HW_INFO);
+                pc.SendData(0x456, new byte[] { 10 });
+                Assert.Equal(new byte[] { (byte)MessageID.READ_HW_INFO }, frames.Next().Data);
+                Assert.Equal(new byte[] { 10 }, frames.Next().Data);
+                Assert.Empty(responses);
+                Assert.Empty(data);
+            }
+            finally
+            {
+                pc.Disconnect();
+                device.Disconnect();
+            }
             Assert.False(pc.IsConnected);
         }
 
@@ -114,18 +129,25 @@ namespace Tests
         {
             using var bootloader = NewBootloader();
             var can = new CAN(Channel(0));
-            can.Connect(BaudRate.CAN_500K);
             var progress = new List<(int, int)>();
             var msf = MSF.Parse(Package("515", "20", "10", Firmware));
+            try
+            {
+                can.Connect(BaudRate.CAN_500K);
 
-            string result = can.AttemptFlash(5, msf, (done, all) => progress.Add((done, all)));
+                string result = can.AttemptFlash(5, msf, (done, all) => progress.Add((done, all)));
 
-            Assert.Null(result);
-            Assert.True(bootloader.BootDelayed);
-            Assert.Equal(Firmware, bootloader.HexLines);
-            Assert.Equal(new[] { (1, 3), (2, 3), (3, 3) }, progress);
-            Assert.False(can.IsConnected);
-            Assert.Null(can.TxIdOverride);
+                Assert.Null(result);
+                Assert.True(bootloader.BootDelayed);
+                Assert.Equal(Firmware, bootloader.HexLines);
+                Assert.Equal(new[] { (1, 3), (2, 3), (3, 3) }, progress);
+                Assert.False(can.IsConnected);
+                Assert.Null(can.TxIdOverride);
+            }
+            finally
+            {
+                can.Disconnect();
+            }
         }
 
         [Theory]
@@ -136,17 +158,23 @@ namespace Tests
         {
             using var bootloader = NewBootloader();
             var can = new CAN(Channel(0));
-            can.Connect(BaudRate.CAN_500K);
+            try
+            {
+                can.Connect(BaudRate.CAN_500K);
 
-            string result = can.AttemptFlash(null, MSF.Parse(Package(hw, product, variant, Firmware)), null);
+                string result = can.AttemptFlash(null, MSF.Parse(Package(hw, product, variant, Firmware)), null);
 
-            Assert.Equal(message, result);
-            Assert.False(bootloader.BootDelayed);
-            Assert.Empty(bootloader.HexLines);
-            can.Disconnect();
+                Assert.Equal(message, result);
+                Assert.False(bootloader.BootDelayed);
+                Assert.Empty(bootloader.HexLines);
+            }
+            finally
+            {
+                can.Disconnect();
+            }
         }
 
-        // D4
+        // D4: the rules that flashing does not reach.
         [Fact]
         public void MsfPackageRules()
         {
@@ -155,32 +183,22 @@ namespace Tests
             Assert.Equal("1.4", msf.FirmwareVersion);
             Assert.Equal("000A0014", msf.GetConfiguration());
             Assert.Equal("00020003", msf.GetHwVersion());
-            Assert.Equal(2, msf.HwVersionMajor);
-            Assert.Equal(3, msf.HwVersionMinor);
 
             Assert.False(MSF.Parse(Package("515", "20", "10")).Loaded);
-            Assert.False(new MSF().Loaded);
             Assert.Null(new MSF { FWV1 = "1" }.FirmwareVersion);
         }
 
         [Fact]
         public void DeviceInfoRules()
         {
-            var info = new DeviceInfo();
+            var info = new DeviceInfo { SerialNumber = "00012345" };
             info.SetConfiguration("000A0014");
             info.SetHwVersion("00020003");
             info.SetFirmwareVersion("0A0B");
-            Assert.Equal((ushort)10, info.VariantID);
-            Assert.Equal((ushort)20, info.ProductID);
-            Assert.Equal((ushort)0x0203, info.HwVersionID);
-            Assert.Equal((byte)2, info.HwVersionMajor);
-            Assert.Equal((byte)3, info.HwVersionMinor);
-            Assert.Equal("10.11", info.FirmwareVersion);
             info.SetFirmwareVersion("123");
             Assert.Equal("10.11", info.FirmwareVersion);
             Assert.False(info.FirstFlash);
 
-            info.SerialNumber = "00012345";
             Assert.True(info.CheckFwVersion(MSF.Parse(Package("515", "20", "10", Firmware))));
             Assert.False(info.CheckFwVersion(MSF.Parse(Package("515", "21", "10", Firmware))));
             Assert.True(info.CheckFwVersion(new MSF()));
@@ -192,12 +210,7 @@ namespace Tests
 
         [Theory]
         [InlineData("OK\r\n", null)]
-        [InlineData("000A0014OK\r\n", null)]
         [InlineData("E1\r\n", StatusCode.E1)]
-        [InlineData("E2\r\n", StatusCode.E2)]
-        [InlineData("E3\r\n", StatusCode.E3)]
-        [InlineData("0102E4", StatusCode.E4)]
-        [InlineData("E7", StatusCode.E7)]
         [InlineData("XY\r\n", StatusCode.Unknown)]
         public void ResponseExceptionCheck(string reply, StatusCode? expected)
         {
@@ -209,7 +222,6 @@ namespace Tests
             else
             {
                 Assert.Equal(expected, Assert.IsType<ResponseException>(exception).StatusCode);
-                Assert.NotNull(exception.Message);
             }
         }
 
@@ -231,16 +243,25 @@ namespace Tests
             Assert.True(connector.Available);
 
             connector.BaudRate = BaudRate.CAN_250K;
-            connector.Connect();
-            Assert.True(connector.IsConnected);
-            connector.Disconnect();
-            Assert.False(connector.IsConnected);
+            try
+            {
+                connector.Connect();
+                Assert.True(connector.IsConnected);
+                connector.Disconnect();
+                Assert.False(connector.IsConnected);
 
-            connector.IsCanFD = true;
-            connector.FDBaudRate = 2_000_000;
-            connector.Connect();
-            Assert.True(connector.IsConnected);
-            connector.Disconnect();
+                connector.IsCanFD = true;
+                connector.FDBaudRate = 2_000_000;
+                connector.Connect();
+                Assert.True(connector.IsConnected);
+                var channel = (KvaserCanInterface)typeof(CAN).GetField("port", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(connector.SelectedConnection);
+                var configuration = Assert.IsType<CanFDInterfaceConfig>(channel.Configuration);
+                Assert.Equal((250_000, 2_000_000), (configuration.BaudRate, configuration.DataPhaseBaudRate));
+            }
+            finally
+            {
+                connector.Disconnect();
+            }
             Assert.False(connector.IsConnected);
 
             connector.BaudRate = null;

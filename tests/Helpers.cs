@@ -2,11 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
-using TorvoTo._1000baseT1.Api.Connection.Ports;
-using TorvoTo._1000baseT1.Api.RequestMessages;
-using TorvoTo._1000baseT1.Api.ResponseMessages;
-using Xunit;
+using TorvoTo._1000baseT1.PcApp.Misc;
+using TorvoTo._1000baseT1.PcApp.Models;
 
 // The virtual CAN bus is one per process: tests that use it must not run side by side.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -23,6 +22,16 @@ namespace Tests
 
         public string A => Path.Combine(folder, "A");
         public string B => Path.Combine(folder, "B");
+
+        /// <summary>
+        /// A serial port raises its data events on the thread pool, and RS232 drops a partial
+        /// frame whose rest comes 500 ms later: a pool that waits before it adds a thread must
+        /// not hold them back.
+        /// </summary>
+        static PtyPair()
+        {
+            ThreadPool.SetMinThreads(16, 16);
+        }
 
         public PtyPair()
         {
@@ -45,7 +54,7 @@ namespace Tests
         public static void WaitUntil(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
-            while (!condition())
+            while (!Holds(condition))
             {
                 if (watch.Elapsed > Timeout)
                 {
@@ -55,6 +64,32 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// A collection that another thread adds to may change while it is read: then it is read
+        /// again.
+        /// </summary>
+        private static bool Holds(Func<bool> condition)
+        {
+            try
+            {
+                return condition();
+            }
+            catch (Exception e) when (e is InvalidOperationException or ArgumentException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Waits until the app has logged the message and returns the log entry.
+        /// </summary>
+        public static LogMessage Logged(this MainViewModel model, string message)
+        {
+            LogMessage logged = null;
+            WaitUntil(() => (logged = model.LogMessages.ToArray().LastOrDefault(m => m.Message == message)) != null);
+            return logged;
+        }
+
         public static T Next<T>(this BlockingCollection<T> items)
         {
             if (!items.TryTake(out T item, Timeout))
@@ -62,16 +97,6 @@ namespace Tests
                 throw new TimeoutException();
             }
             return item;
-        }
-
-        /// <summary>
-        /// Sends the request and takes the next message from the device, of the type expected.
-        /// </summary>
-        public static T Ask<T>(this IPort port, BlockingCollection<ResponseMessage> responses, RequestMessage request)
-            where T : ResponseMessage
-        {
-            request.SendTo(port);
-            return Assert.IsType<T>(responses.Next());
         }
     }
 }

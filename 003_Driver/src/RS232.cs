@@ -139,8 +139,13 @@ namespace Driver
                     return false;
                 }
 
-                var length = IsLengthTwoBytes ? BitConverter.ToUInt16(data, stxIndex + 2) : data[stxIndex + 2];
                 var XX = IsLengthTwoBytes ? 1 : 0;
+                if (stxIndex + 3 + XX > data.Length)
+                {
+                    newbuffer = data.SubArray(stxIndex, data.Length - stxIndex);
+                    return false;
+                }
+                var length = IsLengthTwoBytes ? BitConverter.ToUInt16(data, stxIndex + 2) : data[stxIndex + 2];
                 etxIndex =  stxIndex + length + 3 + XX;
 
 

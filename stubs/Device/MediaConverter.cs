@@ -147,6 +147,19 @@ namespace Device
             }
         }
 
+        /// <summary>
+        /// A frame that another node sends on the device's CAN bus, reported while the channel
+        /// runs with RX echo on: the channel, flags 0, the CAN ID in 2 or 4 bytes, the data.
+        /// </summary>
+        public void SignalReceivedFrame(uint canId, bool extended, params byte[] data)
+        {
+            if (CanRunning && CanChannel.RxEcho)
+            {
+                byte[] id = extended ? BitConverter.GetBytes(canId) : BitConverter.GetBytes((ushort)canId);
+                Send(extended ? Message.CanFrameExtended : Message.CanFrameStandard, new byte[] { 0, 0 }.Concat(id).Concat(data).ToArray());
+            }
+        }
+
         private void Send(Message id, params byte[] payload)
         {
             port.SendCommand((MessageID)id, payload);

@@ -11,7 +11,6 @@ namespace TorvoTo._1000baseT1.Api.ResponseMessages.CANCommunicationControl
     /// </summary>
     public class CanReadConfigurationResponseMessage(byte[] data) : ResponseMessage(MessageID.CanReadCanChannelConfiguration, data)
     {
-        public CanChannelID CanChannelID => (CanChannelID)Data[0];
         public CanProtocolType Protocol => (CanProtocolType)Data[1];
         public bool AutoStart => Data[2].GetBit(0);
         public bool SilentMode => Data[2].GetBit(1);
@@ -34,7 +33,6 @@ namespace TorvoTo._1000baseT1.Api.ResponseMessages.CANCommunicationControl
     public class CanReceivedMessageResponseMessage(MessageID id, byte[] data) : ResponseMessage(id, data)
     {
         public DateTime Timestamp { get; } = DateTime.Now;
-        public CanChannelID CanChannelID => (CanChannelID)Data[0];
         public bool RTR => Data[1].GetBit(0);
         public bool BRS => Data[1].GetBit(1);
         public bool ESI => Data[1].GetBit(2);
@@ -51,7 +49,6 @@ namespace TorvoTo._1000baseT1.Api.ResponseMessages.CANCommunicationControl
     public class CanErrorFrameResponseMessage(byte[] data) : ResponseMessage(MessageID.CANErrorFrame, data)
     {
         public DateTime Timestamp { get; } = DateTime.Now;
-        public CanChannelID CanChannelID => (CanChannelID)Data[0];
         public CANErrorType ErrorType => (CANErrorType)Data[1];
     }
 }
