@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Device;
 using Driver;
 using Newtonsoft.Json;
@@ -19,7 +20,9 @@ namespace Tests
             new KvaserInterfaceFactory().GetInterfaces().Cast<KvaserCanInterface>().ElementAt(id);
 
         // D1: 0x02, the ID, the length (1 or 2 bytes), the data, the checksum (the sum of ID,
-        // length and data bytes), 0x03; the same frame sent back is read as a reply.
+        // length and data bytes), 0x03; the same frame sent back is read as a reply, also when it
+        // comes a byte at a time for longer than 500 ms, and a frame whose checksum does not
+        // match is dropped.
         [Theory]
         [InlineData(true, new byte[] { 0x02, 0x34, 4, 0, 1, 2, 0x02, 0x03, 0x40, 0x03 })]
         [InlineData(false, new byte[] { 0x02, 0x34, 4, 1, 2, 0x02, 0x03, 0x40, 0x03 })]
@@ -39,7 +42,14 @@ namespace Tests
             {
                 read += device.Read(sent, read, sent.Length - read);
             }
-            device.Write(frame, 0, frame.Length);
+            byte[] corrupted = (byte[])frame.Clone();
+            corrupted[4] ^= 0xF0;
+            device.Write(corrupted, 0, corrupted.Length);
+            foreach (byte b in frame)
+            {
+                Thread.Sleep(100);
+                device.Write(new[] { b }, 0, 1);
+            }
 
             Assert.Equal(frame, sent);
             var e = received.Next();
@@ -75,6 +85,8 @@ namespace Tests
                 var other = data.Next();
                 Assert.Equal(0x456, other.FrameID);
                 Assert.Equal(new byte[] { 9 }, other.Data);
+                pc.SendData(0x456, new byte[0]);
+                Assert.Empty(data.Next().Data);
 
                 var frames = new BlockingCollection<DataEventArgs>();
                 device.FrameReceivedOverride += (_, e) => frames.Add(e);
@@ -174,6 +186,29 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void AttemptFlashThrowsAtALineTheDeviceRefuses()
+        {
+            using var bootloader = NewBootloader();
+            var can = new CAN(Channel(0));
+            string[] firmware = { Firmware[0], ":10000000000102030405060708090A0B0C0D0E0F00", Firmware[2] };
+            try
+            {
+                can.Connect(BaudRate.CAN_500K);
+
+                var exception = Assert.Throws<ResponseException>(() => can.AttemptFlash(null, MSF.Parse(Package("515", "20", "10", firmware)), null));
+
+                Assert.Equal(StatusCode.E1, exception.StatusCode);
+                Assert.Equal(firmware.Take(2), bootloader.HexLines);
+                Assert.False(can.IsConnected);
+                Assert.Null(can.TxIdOverride);
+            }
+            finally
+            {
+                can.Disconnect();
+            }
+        }
+
         // D4: the rules that flashing does not reach.
         [Fact]
         public void MsfPackageRules()
@@ -212,6 +247,7 @@ namespace Tests
         [InlineData("OK\r\n", null)]
         [InlineData("E1\r\n", StatusCode.E1)]
         [InlineData("XY\r\n", StatusCode.Unknown)]
+        [InlineData("12\r\n", StatusCode.Unknown)]
         public void ResponseExceptionCheck(string reply, StatusCode? expected)
         {
             var exception = Record.Exception(() => ResponseException.Check(reply));
@@ -246,9 +282,12 @@ namespace Tests
             try
             {
                 connector.Connect();
+                var connected = connector.SelectedConnection;
+                Assert.Equal(channels.Count, connector.AvailableConnections.Count);
+                Assert.Same(connected, connector.SelectedConnection);
                 Assert.True(connector.IsConnected);
                 connector.Disconnect();
-                Assert.False(connector.IsConnected);
+                Assert.False(connected.IsConnected);
 
                 connector.IsCanFD = true;
                 connector.FDBaudRate = 2_000_000;

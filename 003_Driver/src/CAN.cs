@@ -80,13 +80,13 @@ namespace Driver
                 return;
             }
 
-            MessageID mid = (MessageID)cf.Data[0];
             // Only the low 16 bits of the identifiers are compared, because shifting left by 16
             // drops the upper bits; any frame whose low 16 bits match Rx_ID counts as a response.
             if ((frame.Identifier << 16) == (int)(this.Rx_ID << 16))
             {
                 // The first data byte is treated as the message ID of the command being answered,
                 // and its pending timer is removed.
+                MessageID mid = (MessageID)cf.Data[0];
                 RemoveTimer(mid);
 
                 ResponseReceived?.Invoke(this,
@@ -105,14 +105,19 @@ namespace Driver
         /// </summary>
         public string AttemptFlash(uint? deviceId, MSF msf, Action<int, int> p)
         {
-            string res = AttemptFlashInternal(deviceId, msf, p);
-            TxIdOverride = RxIdOverride = null;
-
-            return res;
+            try
+            {
+                return AttemptFlashInternal(deviceId, msf, p);
+            }
+            finally
+            {
+                TxIdOverride = RxIdOverride = null;
+            }
         }
 
         /// <summary>
-        /// Returns null on success, or a message naming the first check that failed.
+        /// Returns null on success, or a message naming the first check that failed; a firmware
+        /// line that fails or that the device refuses throws.
         /// </summary>
         public string AttemptFlashInternal(uint? deviceId, MSF msf, Action<int, int> p)
         {
@@ -298,8 +303,9 @@ namespace Driver
         public bool Uploading { get; set; }
 
         /// <summary>
-        /// Flashing sends the lines one at a time and waits for each reply. Whether it succeeds or
-        /// fails, the port is disconnected at the end.
+        /// Flashing sends the lines one at a time and waits for each reply; an error status stops
+        /// it, and the error is shown and thrown. Whether it succeeds or fails, the port is
+        /// disconnected at the end.
         /// </summary>
         public void UploadFirmware(MSF msf, Action<int, int> progressUpdate = null)
         {
@@ -312,7 +318,7 @@ namespace Driver
 
                 foreach (string d in msf.HEX)
                 {
-                    SendStringFw(d);
+                    ResponseException.Check(SendStringFw(d));
                     Progress++;
 
                     if (progressUpdate != null)
@@ -322,6 +328,7 @@ namespace Driver
             catch (Exception ex)
             {
                 MessageBox.Show($"Unable to upload firmware. Pelase try again. Error message: " + ex.Message + "", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                throw;
             }
             finally
             {
@@ -371,20 +378,21 @@ namespace Driver
         private string SendString(string data)
         {
             data = data + '\r';
-            foreach (byte[] d in BuildFramesData(data))
-            {
-                CanFrame cf = new CanFrame((int)Tx_ID, d, 0, 0);
-                port.TransmitFrame(cf, true);
-            }
-
-            // Protiv "E4" greske
-            inputBuffer = string.Empty;
+            // Protiv "E4" greske: the device timed out between the frames of the line, which is
+            // then sent again.
             string response;
             do
             {
+                inputBuffer = string.Empty;
+                foreach (byte[] d in BuildFramesData(data))
+                {
+                    CanFrame cf = new CanFrame((int)Tx_ID, d, 0, 0);
+                    port.TransmitFrame(cf, true);
+                }
+
                 response = Response();
             }
-            while (response.Contains("E4"));
+            while (response.EndsWith("E4\r\n"));
             return response;
         }
 
@@ -392,15 +400,15 @@ namespace Driver
         {
             data = data + '\r';
 
+            // The buffer is cleared before the frames are sent, so a reply that comes at once is
+            // kept.
+            inputBuffer = string.Empty;
             foreach (byte[] d in BuildFramesData(data))
             {
                 CanFrame cf = new CanFrame((int)Tx_ID, d, 0, 0);
                 port.TransmitFrame(cf, true);
             }
 
-            // The buffer is cleared after the frames are sent, so reply data that arrives before
-            // this line is lost.
-            inputBuffer = string.Empty;
             return this.Response();
         }
 

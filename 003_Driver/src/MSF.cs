@@ -89,7 +89,8 @@ namespace Driver
             set
             {
                 fwv1 = value;
-                OnPropertyChanged("V1");
+                OnPropertyChanged("FWV1");
+                OnPropertyChanged("FirmwareVersion");
             }
         }
 
@@ -100,7 +101,8 @@ namespace Driver
             set 
             { 
                 fwv2 = value;
-                OnPropertyChanged("V2");
+                OnPropertyChanged("FWV2");
+                OnPropertyChanged("FirmwareVersion");
             }
         }
         public string FirmwareVersion 

@@ -44,7 +44,7 @@ namespace Driver
 
         /// <summary>
         /// The getter builds new port objects on every read, and as a side effect selects the first
-        /// one and updates Available.
+        /// one, unless a port is connected, and updates Available.
         /// </summary>
         public ObservableCollection<IPort> AvailableConnections
         {
@@ -81,7 +81,8 @@ namespace Driver
                 if (AvailableConnections.Count > 0)
                 {
                     Available = true;
-                    this.SelectedConnection = AvailableConnections[0];
+                    if (!IsConnected)
+                        this.SelectedConnection = AvailableConnections[0];
                 }
                 else
                 {
@@ -195,9 +196,7 @@ namespace Driver
 
         public void Connect()
         {
-            // This writes the backing field directly, so no change notification is raised for
-            // Connecting.
-            this.connecting = true;
+            this.Connecting = true;
             if (IsCanFD && this.selectedConnection as Driver.CAN != null)
             {
                 (this.selectedConnection as Driver.CAN).ConnectFD(baudRate, FDBaudRate);
@@ -369,8 +368,8 @@ namespace Driver
                             }
                             else
                             {
-                                // Input that does not parse becomes a boxed int 0, not a byte.
-                                return 0;
+                                // Input that does not parse becomes 0.
+                                return (byte)0;
                             }
                         case DisplayFormat.Hex:
                             if (byte.TryParse(value.ToString(), System.Globalization.NumberStyles.HexNumber, culture, out res))
@@ -379,7 +378,7 @@ namespace Driver
                             }
                             else
                             {
-                                return 0;
+                                return (byte)0;
                             }
                         default:
                             throw new Exception($"Format {Enviroment.Current.Format} not specified");

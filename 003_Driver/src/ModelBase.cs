@@ -16,7 +16,7 @@ namespace Driver
 
         public void OnTrackedPropertyChanged<T>(ref T storage, T value, bool setDirty = true, [CallerMemberName] string propertyName = null)
         {
-            if ((storage == null ||  !storage.Equals(value)))
+            if (setDirty && (storage == null ||  !storage.Equals(value)))
                 this.IsChanged = true;
             this.OnPropertyChanged(ref storage, value, propertyName);
         }

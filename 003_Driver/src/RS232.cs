@@ -75,8 +75,8 @@ namespace Driver
                     if (sw.ElapsedMilliseconds > 500)
                     {
                         buffer = new byte[0];
-                        sw.Restart();
                     }
+                    sw.Restart();
                     buffer = buffer.Concat(result).ToArray();
                     while (buffer.Length >= 4)
                     {
@@ -112,7 +112,15 @@ namespace Driver
 
             byte[] data = new byte[bytesToRead];
             
-            serialPort.Read(data, 0, bytesToRead);
+            try
+            {
+                serialPort.Read(data, 0, bytesToRead);
+            }
+            catch (ObjectDisposedException)
+            {
+                // Disconnect emptied the input and closed the port while this read waited.
+                return;
+            }
             receivedData.Add(data);
         }
 
@@ -198,6 +206,7 @@ namespace Driver
             cancellationTokenSource?.Cancel();
             parsingThread?.Join();
             receivedData.Clear();
+            serialPort.DataReceived -= InvokeOnData;
             serialPort.Close();
             ClearTimers();
             logger.Info(serialPort.PortName + " Closed");
@@ -267,7 +276,7 @@ namespace Driver
 
             public Frame(byte[] data , bool isLengthTwoBytes  =  false)
             {
-                RawData = data.Append((byte)STX).ToArray();
+                RawData = data.Append((byte)ETX).ToArray();
                 int index = 0;
                 byte _ = data[index++];
                 ID = (MessageID)data[index++];
@@ -288,7 +297,8 @@ namespace Driver
                     Data[i] = data[index++];
                 }
                 byte checksum = data[index];
-                _ = CheckSum;
+                if (checksum != CheckSum)
+                    throw new System.IO.InvalidDataException($"Checksum {checksum} does not match {CheckSum}.");
             }
 
 

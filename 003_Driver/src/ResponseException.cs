@@ -48,15 +48,13 @@ namespace Driver
 
         /// <summary>
         /// Any reply containing OK passes. Otherwise the whole reply, then its last two characters,
-        /// are parsed as a status name; if neither parses, Unknown is thrown.
+        /// are parsed as a status name; if neither parses to an error status, Unknown is thrown.
         /// </summary>
         public static void Check(string result)
         {
             if (result.Contains("OK")) return;
 
-            // When the reply is shorter than 2 characters, Remove is given a negative index and
-            // throws ArgumentOutOfRangeException.
-            if (Enum.TryParse(result, out StatusCode s) || Enum.TryParse(result.Remove(0, (result.Length - 2)), out s))
+            if (Enum.TryParse(result, out StatusCode s) || Enum.TryParse(result.Remove(0, Math.Max(0, result.Length - 2)), out s))
             {
                 switch (s)
                 {
@@ -72,10 +70,9 @@ namespace Driver
                         throw new ResponseException(StatusCode.E4);
                     case StatusCode.E7:
                         throw new ResponseException(StatusCode.E7);
-                    // Parsed statuses that have no case here are accepted silently instead of
-                    // being thrown.
+                    // Numbers and Unknown, which have no case here, are thrown as Unknown below.
                     default:
-                        return;
+                        break;
                 }
             }
             throw new ResponseException(StatusCode.Unknown);

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using Driver;
 using TorvoTo.InterfaceDrivers.Kvaser;
 
@@ -19,11 +18,6 @@ namespace Device
         public const int LineID = 1281;
         public const int ReplyID = 1153;
         public const int HoldID = 0x1FFFFFFF;
-
-        /// <summary>
-        /// Gives the configurator time to clear its reply buffer after its last frame.
-        /// </summary>
-        private const int ReplyDelayMilliseconds = 20;
 
         private readonly CAN can;
         private readonly StringBuilder line = new StringBuilder();
@@ -113,7 +107,6 @@ namespace Device
 
         private void Reply(string text)
         {
-            Thread.Sleep(ReplyDelayMilliseconds);
             byte[] bytes = Encoding.ASCII.GetBytes(text);
             for (int i = 0; i < bytes.Length; i += 8)
             {

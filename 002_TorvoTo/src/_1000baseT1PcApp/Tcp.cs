@@ -34,12 +34,15 @@ namespace _1000baseT1PcApp
         {
             var split = address.Split(':');
             client = new TcpClient();
+            cts = new CancellationTokenSource();
 
             // Waits up to one second; the connect itself is not cancelled, it is only left to
-            // finish in the background.
+            // finish in the background. A connect that fails sooner throws its error here.
             var cancelTask = Task.Delay(1000);
-            await Task.WhenAny(client.ConnectAsync(split[0], int.Parse(split[1])), cancelTask);
+            var connectTask = client.ConnectAsync(split[0], int.Parse(split[1]));
+            await Task.WhenAny(connectTask, cancelTask);
             if (cancelTask.IsCompleted) throw new Exception("Timed out");
+            await connectTask;
 
             Run();
         }
@@ -62,8 +65,8 @@ namespace _1000baseT1PcApp
                     while (rawData.Count >= 3)
                     {
                         int startIndex = rawData.IndexOf(2);
-                        // At least start byte, ID and one length byte are needed before parsing.
-                        if (startIndex == -1 || rawData.Count - startIndex < 3) break;
+                        // At least start byte, ID and both length bytes are needed before parsing.
+                        if (startIndex == -1 || rawData.Count - startIndex < 4) break;
 
                         var msg = rawData.Skip(startIndex).ToArray();
                         byte ID = msg[1];

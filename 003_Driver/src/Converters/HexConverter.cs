@@ -31,13 +31,13 @@ namespace Driver.Converters
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Always returns a uint, or a boxed int 0 on failure, whatever targetType asks for.
+            // Always returns a uint, also 0 on failure, whatever targetType asks for.
             string Val = (string)value;
             UInt32 RetVal;
             if (UInt32.TryParse(Val, System.Globalization.NumberStyles.HexNumber, culture, out RetVal))
                 return RetVal;
             else
-                return 0;
+                return 0u;
         }
     }
 }

@@ -51,11 +51,11 @@ namespace Driver.LIN
         {
             if (IsSending && ScheduleTable.Items.Count > 0)
             {
-                // A new item is sent once the counted delay reaches the previous item's
-                // DelayAfterMiliseconds; the first item goes out at once. With a 10 ms tick and a
-                // 25 ms delay, the next frame leaves on the fourth tick after the previous one, 30
-                // ms later.
-                if (previousScheduleItem == null || delayTick >= previousScheduleItem.DelayAfterMiliseconds)
+                // A new item is sent once the delay counted up to this tick reaches the previous
+                // item's DelayAfterMiliseconds; the first item goes out at once. With a 10 ms tick
+                // and a 25 ms delay, the next frame leaves on the third tick after the previous
+                // one, 30 ms later.
+                if (previousScheduleItem == null || delayTick + TimerTickMillis >= previousScheduleItem.DelayAfterMiliseconds)
                 {
                     // Reset before sending so the delay is always counted from this frame.
                     delayTick = 0;
@@ -133,7 +133,8 @@ namespace Driver.LIN
             // does not stop the new one.
             cancelTknSrc = new CancellationTokenSource();
             cancelTkn = cancelTknSrc.Token;
-            Task.Factory.StartNew(ReceiveTask, cancelTkn, TaskCreationOptions.LongRunning, TaskScheduler.Current);
+            var loopTkn = cancelTkn;
+            Task.Factory.StartNew(() => ReceiveTask(loopTkn), loopTkn, TaskCreationOptions.LongRunning, TaskScheduler.Current);
 
             _isConnected = true;
 
@@ -154,9 +155,10 @@ namespace Driver.LIN
 
         /// <summary>
         /// Polls for frames with a 50 ms wait, so cancellation is noticed within about that time.
-        /// Runs on its own long-running task and raises FrameReceived on that thread.
+        /// Runs on its own long-running task and raises FrameReceived on that thread. It watches
+        /// the token of the Connect that started it, so a later Connect does not keep it running.
         /// </summary>
-        private void ReceiveTask()
+        private void ReceiveTask(CancellationToken cancelTkn)
         {
             uint msgId = 0;
             // Reused across reads; each frame gets its own copy of the first dataLen bytes.
@@ -223,7 +225,9 @@ namespace Driver.LIN
                 }
                 catch (Exception)
                 {
+                    // The loop ends here: IsConnected then tells that no more frames arrive.
                     cancelTknSrc.Cancel();
+                    _isConnected = false;
                     break;
                 }
             }

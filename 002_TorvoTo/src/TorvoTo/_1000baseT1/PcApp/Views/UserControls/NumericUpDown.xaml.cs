@@ -218,12 +218,16 @@ namespace TorvoTo._1000baseT1.PcApp.Views.UserControls
             {
                 if (Hexadecimal)
                 {
-                    // Parsed as Int64 and then clamped to the int range. Example: "FFFFFFFF" is
-                    // 4294967295, which becomes 2147483647, not -1. HexNumber does not accept a
-                    // "0x" prefix, so such text is rejected.
+                    // Parsed as Int64 and then clamped to the int range. Where the limits allow
+                    // negative values, eight digits with the top bit set are read as the int's
+                    // own bits, as Value is written: "FFFFFFFF" is -1. Otherwise it is 4294967295,
+                    // which becomes 2147483647. HexNumber does not accept a "0x" prefix, so such
+                    // text is rejected.
                     if (Int64.TryParse(NUDTextBox.Text, NumberStyles.HexNumber, null, out Int64 ValueLong))
                     {
-                        newValue = (int)Math.Clamp(ValueLong, Int32.MinValue, Int32.MaxValue);
+                        newValue = ValueLong is > Int32.MaxValue and <= UInt32.MaxValue && (MinValue < 0 || MinValue >= MaxValue)
+                            ? (int)ValueLong
+                            : (int)Math.Clamp(ValueLong, Int32.MinValue, Int32.MaxValue);
                     }
                     else
                     {
