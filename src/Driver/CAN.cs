@@ -46,12 +46,12 @@ namespace Driver
 
         public const byte DEFAULT_SAMPLE_POINT = 85;
 
-        private TorvoTo.InterfaceDrivers.Kvaser.KvaserCanInterface port;
+        private KvaserCanInterface port;
         private string inputBuffer = "";
 
-        public CAN(TorvoTo.InterfaceDrivers.Kvaser.KvaserCanInterface kvaseCanI)
+        public CAN(KvaserCanInterface kvaserCanInterface)
         {
-            this.port = kvaseCanI;
+            this.port = kvaserCanInterface;
             this.port.FrameReceived += this.OnFrameReceived;
         }
 
@@ -59,13 +59,11 @@ namespace Driver
         {
             // The cast result is dereferenced with no null check, so any frame that is not a
             // CanFrame throws here.
-            FrameBase possibleCanFrame = frame as TorvoTo.InterfaceDrivers.Common.CanFrame;
-            if (possibleCanFrame.IsErrorFrame)
+            CanFrame cf = frame as CanFrame;
+            if (cf.IsErrorFrame)
             {
                 return;
             }
-
-            CanFrame cf = (possibleCanFrame as CanFrame);
 
             string inputStr = Encoding.ASCII.GetString(frame.Data);
             // A newline already in the buffer marks the previous reply as finished, so the new
@@ -103,11 +101,11 @@ namespace Driver
         /// The overrides set during flashing are always cleared afterwards, whatever the outcome,
         /// so later commands use the computed IDs again.
         /// </summary>
-        public string AttemptFlash(uint? deviceId, MSF msf, Action<int, int> p)
+        public string AttemptFlash(uint? deviceId, MSF msf, Action<int, int> progressUpdate)
         {
             try
             {
-                return AttemptFlashInternal(deviceId, msf, p);
+                return AttemptFlashInternal(deviceId, msf, progressUpdate);
             }
             finally
             {
@@ -119,7 +117,7 @@ namespace Driver
         /// Returns null on success, or a message naming the first check that failed; a firmware
         /// line that fails or that the device refuses throws.
         /// </summary>
-        public string AttemptFlashInternal(uint? deviceId, MSF msf, Action<int, int> p)
+        public string AttemptFlashInternal(uint? deviceId, MSF msf, Action<int, int> progressUpdate)
         {
             // An empty frame is sent on the highest 29-bit identifier before the device is
             // addressed.
@@ -168,7 +166,7 @@ namespace Driver
                 return "Variant ID doesn't match!";
             }
 
-            UploadFirmware(msf, p);
+            UploadFirmware(msf, progressUpdate);
             return null;
         }
 
@@ -251,11 +249,10 @@ namespace Driver
         /// </summary>
         public void SendCommand(MessageID mid, byte[] data)
         {
-            byte bMid = (byte)mid;
-            List<byte> tmpData = new List<byte>(data);
-            tmpData.Insert(0, bMid);
+            List<byte> payload = new List<byte>(data);
+            payload.Insert(0, (byte)mid);
 
-            CanFrame cf = new CanFrame((int)Tx_ID, tmpData.ToArray(), 0, 0);
+            CanFrame cf = new CanFrame((int)Tx_ID, payload.ToArray(), 0, 0);
             cf.IsExtended = IsIdExtended;
 
             AddTimer(mid);
@@ -277,7 +274,7 @@ namespace Driver
 
         public void SendData(int id, byte[] data)
         {
-            CanFrame cf = new CanFrame((int)id, data, 0, 0);
+            CanFrame cf = new CanFrame(id, data, 0, 0);
             cf.IsExtended = IsIdExtended;
 
             if (port.TransmitFrame(cf, silent: false) != InterfaceResult.OK)
@@ -316,9 +313,9 @@ namespace Driver
                 Progress = 0;
                 ProgressMax = msf.HEX.Count;
 
-                foreach (string d in msf.HEX)
+                foreach (string line in msf.HEX)
                 {
-                    ResponseException.Check(SendStringFw(d));
+                    ResponseException.Check(SendStringFw(line));
                     Progress++;
 
                     if (progressUpdate != null)
@@ -353,22 +350,22 @@ namespace Driver
             DeviceInfo info = new DeviceInfo();
 
             inputBuffer = string.Empty;
-            string response = SendString(":RC");
+            string response = SendString(Cmnds.Read.Configuration);
             info.SetConfiguration(response.Substring(0, response.Length - 4));
             ResponseException.Check(response);
 
             inputBuffer = string.Empty;
-            response = SendString(":RS");
+            response = SendString(Cmnds.Read.SerialNumber);
             info.SerialNumber = response.Substring(0, response.Length - 4);
             ResponseException.Check(response);
 
             inputBuffer = string.Empty;
-            response = SendString(":RH");
+            response = SendString(Cmnds.Read.Hardware);
             info.SetHwVersion(response.Substring(0, response.Length - 4));
             ResponseException.Check(response);
 
             inputBuffer = string.Empty;
-            response = SendString(":RA");
+            response = SendString(Cmnds.Read.FWversion);
             info.SetFirmwareVersion(response.Substring(0, response.Length - 4));
             ResponseException.Check(response);
 
@@ -384,9 +381,9 @@ namespace Driver
             do
             {
                 inputBuffer = string.Empty;
-                foreach (byte[] d in BuildFramesData(data))
+                foreach (byte[] frameData in BuildFramesData(data))
                 {
-                    CanFrame cf = new CanFrame((int)Tx_ID, d, 0, 0);
+                    CanFrame cf = new CanFrame((int)Tx_ID, frameData, 0, 0);
                     port.TransmitFrame(cf, true);
                 }
 
@@ -403,16 +400,16 @@ namespace Driver
             // The buffer is cleared before the frames are sent, so a reply that comes at once is
             // kept.
             inputBuffer = string.Empty;
-            foreach (byte[] d in BuildFramesData(data))
+            foreach (byte[] frameData in BuildFramesData(data))
             {
-                CanFrame cf = new CanFrame((int)Tx_ID, d, 0, 0);
+                CanFrame cf = new CanFrame((int)Tx_ID, frameData, 0, 0);
                 port.TransmitFrame(cf, true);
             }
 
             return this.Response();
         }
 
-        const int ResponseTimeout = 10000;
+        const int ResponseTimeoutMilliseconds = 10000;
 
         /// <summary>
         /// Busy-waits until a full CRLF-terminated reply arrives. If 10 s pass first, the timer
@@ -420,11 +417,11 @@ namespace Driver
         /// </summary>
         private string Response()
         {
-            Timer time = new Timer(ResponseTimeout);
-            time.Elapsed += new ElapsedEventHandler(time_Elapsed);
-            time.Enabled = true;
+            Timer timer = new Timer(ResponseTimeoutMilliseconds);
+            timer.Elapsed += Timer_Elapsed;
+            timer.Enabled = true;
 
-            while (time.Enabled)
+            while (timer.Enabled)
             {
                 if (inputBuffer.Contains("\r\n"))
                 {
@@ -436,7 +433,7 @@ namespace Driver
             throw new TimeoutException();
         }
 
-        private void time_Elapsed(object sender, ElapsedEventArgs e)
+        private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             ((Timer)sender).Enabled = false;
         }
@@ -453,21 +450,21 @@ namespace Driver
 
             if (bytesText.Length > 8)
             {
-                int num = bytesText.Length / 8;
+                int fullFrames = bytesText.Length / 8;
 
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < fullFrames; i++)
                 {
-                    byte[] tmp = new byte[8];
-                    Array.Copy(bytesText, i * 8, tmp, 0, 8);
-                    framesData.Add(tmp);
+                    byte[] frameData = new byte[8];
+                    Array.Copy(bytesText, i * 8, frameData, 0, 8);
+                    framesData.Add(frameData);
                 }
 
-                int remains = bytesText.Length - num * 8;
+                int remains = bytesText.Length - fullFrames * 8;
                 if (remains > 0)
                 {
-                    byte[] tmp = new byte[remains];
-                    Array.Copy(bytesText, num * 8, tmp, 0, remains);
-                    framesData.Add(tmp);
+                    byte[] frameData = new byte[remains];
+                    Array.Copy(bytesText, fullFrames * 8, frameData, 0, remains);
+                    framesData.Add(frameData);
                 }
 
                 return framesData;

@@ -50,45 +50,44 @@ namespace Driver
         {
             get
             {
-                ObservableCollection<IPort> AvailableConnections = new ObservableCollection<IPort>();
+                ObservableCollection<IPort> connections = new ObservableCollection<IPort>();
 
                 switch (this.selectedInterface)
                 {
                     case InterfaceType.RS232:
-                        foreach (string s in System.IO.Ports.SerialPort.GetPortNames())
+                        foreach (string portName in System.IO.Ports.SerialPort.GetPortNames())
                         {
-                            RS232 rs = new RS232(s);
-                            AvailableConnections.Add(rs);
+                            connections.Add(new RS232(portName));
                         }
 
                         break;
 
                     case InterfaceType.CAN:
-                        foreach (IInterface i in this.factory.GetInterfaces())
+                        foreach (IInterface canInterface in this.factory.GetInterfaces())
                         {
-                            CAN can = new CAN(i as TorvoTo.InterfaceDrivers.Kvaser.KvaserCanInterface);
+                            CAN can = new CAN(canInterface as KvaserCanInterface);
                             // A channel is listed when no allow-list is set, when the adapter's
                             // serial number is on the list, or when the channel is virtual.
                             if (this.AllowedSNs == null || AllowedSNs.Contains(can.KvaserSerialNumber) ||
                                 can.PortName.Contains("Virtual")) // Dodao virtualne kvaser kanale.
                             {
-                                AvailableConnections.Add(can);
+                                connections.Add(can);
                             }
                         }
                         break;
                 }
 
-                if (AvailableConnections.Count > 0)
+                if (connections.Count > 0)
                 {
                     Available = true;
                     if (!IsConnected)
-                        this.SelectedConnection = AvailableConnections[0];
+                        this.SelectedConnection = connections[0];
                 }
                 else
                 {
                     Available = false;
                 }
-                return AvailableConnections;
+                return connections;
             }
         }
 
@@ -96,7 +95,7 @@ namespace Driver
         {
             get
             {
-                ObservableCollection<KeyValuePair<string, BaudRate>> AvailableBaudRate =
+                ObservableCollection<KeyValuePair<string, BaudRate>> baudRates =
                     new ObservableCollection<KeyValuePair<string, BaudRate>>();
 
                 // Each BaudRate member must carry a Display attribute, otherwise da is null and
@@ -104,14 +103,14 @@ namespace Driver
                 // belongs to.
                 foreach (object o in Enum.GetValues(typeof(BaudRate)))
                 {
-                    System.ComponentModel.DataAnnotations.DisplayAttribute da = ((Enum)o).GetAttributeOfType<DisplayAttribute>();
+                    DisplayAttribute da = ((Enum)o).GetAttributeOfType<DisplayAttribute>();
 
                     switch (this.selectedInterface)
                     {
                         case InterfaceType.RS232:
                             if (da.ResourceType == typeof(RS232))
                             {
-                                AvailableBaudRate.Add(new KeyValuePair<string, BaudRate>(da.Name, (BaudRate)o));
+                                baudRates.Add(new KeyValuePair<string, BaudRate>(da.Name, (BaudRate)o));
                             }
                             break;
 
@@ -119,15 +118,15 @@ namespace Driver
                             if (da.ResourceType == typeof(CAN))
                             {
                                 // For CAN, rates below 125 000 are left out of the list.
-                                if (((int)o) >= 125_000)
+                                if ((BaudRate)o >= Driver.BaudRate.CAN_125K)
                                 {
-                                    AvailableBaudRate.Add(new KeyValuePair<string, BaudRate>(da.Name, (BaudRate)o));
+                                    baudRates.Add(new KeyValuePair<string, BaudRate>(da.Name, (BaudRate)o));
                                 }
                             }
                             break;
                     }
                 }
-                return AvailableBaudRate;
+                return baudRates;
             }
         }
 
@@ -171,7 +170,7 @@ namespace Driver
             }
         }
 
-        private TorvoTo.InterfaceDrivers.Kvaser.KvaserInterfaceFactory factory =
+        private KvaserInterfaceFactory factory =
             new KvaserInterfaceFactory();
 
         public bool IsCan { get { return SelectedInterface == InterfaceType.CAN; } }
@@ -339,13 +338,13 @@ namespace Driver
         {
             switch (value)
             {
-                case byte tempB:
+                case byte byteValue:
                     switch (Enviroment.Current.Format)
                     {
                         case DisplayFormat.Dec:
-                            return tempB.ToString();
+                            return byteValue.ToString();
                         case DisplayFormat.Hex:
-                            return tempB.ToString("X");
+                            return byteValue.ToString("X");
                         default:
                             throw new Exception($"Format {Enviroment.Current.Format} not specified");
                     }
@@ -358,11 +357,11 @@ namespace Driver
         {
             switch (value)
             {
-                case string tempS:
+                case string text:
                     switch (Enviroment.Current.Format)
                     {
                         case DisplayFormat.Dec:
-                            if (byte.TryParse(value.ToString(), out byte res))
+                            if (byte.TryParse(text, out byte res))
                             {
                                 return res;
                             }
@@ -372,7 +371,7 @@ namespace Driver
                                 return (byte)0;
                             }
                         case DisplayFormat.Hex:
-                            if (byte.TryParse(value.ToString(), System.Globalization.NumberStyles.HexNumber, culture, out res))
+                            if (byte.TryParse(text, System.Globalization.NumberStyles.HexNumber, culture, out res))
                             {
                                 return res;
                             }

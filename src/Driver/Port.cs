@@ -54,23 +54,23 @@ namespace Driver
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             Timer timer = sender as Timer;
-            MessageID idmax = MessageID.BOOT_UP;
-            bool f = false;
+            MessageID id = MessageID.BOOT_UP;
+            bool found = false;
             lock (timerLock)
             {
                 var items = timers.Where(x => x.Item2 == timer);
                 if(items.Count() > 0)
                 {
                     (MessageID,Timer) item = items.First();
-                    idmax = item.Item1;
+                    id = item.Item1;
                     timer.Dispose();
                     timers.Remove(item);
-                    f = true;
+                    found = true;
                 }
             }
 
-            if(f)
-                ResponseTimeout?.Invoke(this, idmax);
+            if(found)
+                ResponseTimeout?.Invoke(this, id);
         }
     }
 }

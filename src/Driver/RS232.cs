@@ -147,19 +147,19 @@ namespace Driver
                     return false;
                 }
 
-                var XX = IsLengthTwoBytes ? 1 : 0;
-                if (stxIndex + 3 + XX > data.Length)
+                var extraLengthBytes = IsLengthTwoBytes ? 1 : 0;
+                if (stxIndex + 3 + extraLengthBytes > data.Length)
                 {
                     newbuffer = data.SubArray(stxIndex, data.Length - stxIndex);
                     return false;
                 }
                 var length = IsLengthTwoBytes ? BitConverter.ToUInt16(data, stxIndex + 2) : data[stxIndex + 2];
-                etxIndex =  stxIndex + length + 3 + XX;
+                etxIndex =  stxIndex + length + 3 + extraLengthBytes;
 
 
                 if (etxIndex < data.Length)
                 {
-                    Frame frame = new Frame(data.SubArray(stxIndex, length + 4 + XX), IsLengthTwoBytes);
+                    Frame frame = new Frame(data.SubArray(stxIndex, length + 4 + extraLengthBytes), IsLengthTwoBytes);
                     ResolveFrame(frame);
                     newbuffer = data.SubArray(etxIndex + 1, data.Length - etxIndex - 1);
                     return true;
@@ -276,7 +276,7 @@ namespace Driver
 
             public Frame(byte[] data , bool isLengthTwoBytes  =  false)
             {
-                RawData = data.Append((byte)ETX).ToArray();
+                RawData = data.Append(ETX).ToArray();
                 int index = 0;
                 byte _ = data[index++];
                 ID = (MessageID)data[index++];

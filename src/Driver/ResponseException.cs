@@ -12,7 +12,7 @@ namespace Driver
         private const string E1Message = "Syntactic error, line is not matching IntelHex format.";
         private const string E2Message = "";
         private const string E3Message = "Unsupported line type.";
-        private const string E4MEssage = "Timeout, delay between messages was longer then 1 sec.";
+        private const string E4Message = "Timeout, delay between messages was longer then 1 sec.";
         private const string E7Message = "";
         private const string UnknownMessage = "Unknown status code recived";
 
@@ -32,7 +32,7 @@ namespace Driver
                     case StatusCode.E3:
                         return ResponseException.E3Message;
                     case StatusCode.E4:
-                        return ResponseException.E4MEssage;
+                        return ResponseException.E4Message;
                     case StatusCode.E7:
                         return ResponseException.E7Message;
                     default:

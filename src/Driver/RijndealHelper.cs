@@ -46,10 +46,10 @@ namespace Driver
                 rijndaelManaged.Key = Key;
                 rijndaelManaged.IV = IV;
 
-                ICryptoTransform encryptor = rijndaelManaged.CreateDecryptor(rijndaelManaged.Key, rijndaelManaged.IV);
+                ICryptoTransform decryptor = rijndaelManaged.CreateDecryptor(rijndaelManaged.Key, rijndaelManaged.IV);
                 using (MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(data)))
                 {
-                    using (CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Read))
+                    using (CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
                     {
                         using (StreamReader streamReader = new StreamReader(cryptoStream))
                         {

@@ -12,15 +12,13 @@ namespace Driver.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if (value is byte)
+            if (value is byte byteValue)
             {
-                byte Val = (byte)value;
-                return Val.ToString("X");
+                return byteValue.ToString("X");
             }
-            else if (value is UInt32)
+            else if (value is UInt32 uintValue)
             {
-                uint Val = (uint)value;
-                return Val.ToString("X");
+                return uintValue.ToString("X");
             }
 
             return String.Empty;
@@ -32,10 +30,8 @@ namespace Driver.Converters
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // Always returns a uint, also 0 on failure, whatever targetType asks for.
-            string Val = (string)value;
-            UInt32 RetVal;
-            if (UInt32.TryParse(Val, System.Globalization.NumberStyles.HexNumber, culture, out RetVal))
-                return RetVal;
+            if (UInt32.TryParse((string)value, System.Globalization.NumberStyles.HexNumber, culture, out UInt32 result))
+                return result;
             else
                 return 0u;
         }
