@@ -64,12 +64,12 @@ namespace _1000baseT1PcApp
 
                     while (rawData.Count >= 3)
                     {
-                        int startIndex = rawData.IndexOf(2);
+                        int startIndex = rawData.IndexOf(RS232.Frame.STX);
                         // At least start byte, ID and both length bytes are needed before parsing.
                         if (startIndex == -1 || rawData.Count - startIndex < 4) break;
 
                         var msg = rawData.Skip(startIndex).ToArray();
-                        byte ID = msg[1];
+                        byte id = msg[1];
                         ushort dataLength = BitConverter.ToUInt16(msg, 2);
 
                         // Index of the stop byte: 4 header bytes plus data plus checksum, e.g.
@@ -79,14 +79,14 @@ namespace _1000baseT1PcApp
                         if (msg.Length <= endIndex) break;
                         // No stop byte where expected means framing is lost, so all buffered bytes
                         // are dropped.
-                        if (msg[endIndex] != 3)
+                        if (msg[endIndex] != RS232.Frame.ETX)
                         {
                             rawData.Clear();
                             break;
                         }
 
                         // The checksum byte is not checked here.
-                        this.ResponseReceived?.Invoke(this, new DataEventArgs((MessageID)ID, msg.Skip(4).Take(dataLength).ToArray(), null, 0, false, null));
+                        this.ResponseReceived?.Invoke(this, new DataEventArgs((MessageID)id, msg.Skip(4).Take(dataLength).ToArray(), null, 0, false, null));
                         rawData.RemoveRange(0, endIndex + startIndex);
                     }
                 }
@@ -136,7 +136,7 @@ namespace _1000baseT1PcApp
             try
             {
                 var msg = new List<byte>();
-                msg.Add(0x02); //start byte
+                msg.Add(RS232.Frame.STX);
                 msg.Add((byte)id);
                 // BitConverter follows machine byte order, little-endian on usual platforms,
                 // matching the receive side.
@@ -144,7 +144,7 @@ namespace _1000baseT1PcApp
                 msg.AddRange(data);
                 // Sum wraps into one byte, as Message.Checksum does.
                 msg.Add((byte)((int)id + data.Length + data.Sum(x => x)));
-                msg.Add(0x03); //stop byte
+                msg.Add(RS232.Frame.ETX);
                 client.GetStream().Write(msg.ToArray(), 0, msg.Count);
             }
             catch (Exception)

@@ -38,10 +38,10 @@ namespace TorvoTo._1000baseT1.PcApp.Views
             }
 
             //Change to the selected connection interface.
-            IConnectionInterface InterfaceItem = (IConnectionInterface)e.AddedItems[0];
+            IConnectionInterface interfaceItem = (IConnectionInterface)e.AddedItems[0];
             // The added item is cast to IConnectionInterface, so the combo box must hold only that
             // type. Any other item type throws InvalidCastException.
-            Model?.Connector.SelectInterface(InterfaceItem.InterfaceType);
+            Model?.Connector.SelectInterface(interfaceItem.InterfaceType);
         }
 
         /// <summary>

@@ -223,11 +223,11 @@ namespace TorvoTo._1000baseT1.PcApp.Views.UserControls
                     // own bits, as Value is written: "FFFFFFFF" is -1. Otherwise it is 4294967295,
                     // which becomes 2147483647. HexNumber does not accept a "0x" prefix, so such
                     // text is rejected.
-                    if (Int64.TryParse(NUDTextBox.Text, NumberStyles.HexNumber, null, out Int64 ValueLong))
+                    if (Int64.TryParse(NUDTextBox.Text, NumberStyles.HexNumber, null, out Int64 longValue))
                     {
-                        newValue = ValueLong is > Int32.MaxValue and <= UInt32.MaxValue && (MinValue < 0 || MinValue >= MaxValue)
-                            ? (int)ValueLong
-                            : (int)Math.Clamp(ValueLong, Int32.MinValue, Int32.MaxValue);
+                        newValue = longValue is > Int32.MaxValue and <= UInt32.MaxValue && (MinValue < 0 || MinValue >= MaxValue)
+                            ? (int)longValue
+                            : (int)Math.Clamp(longValue, Int32.MinValue, Int32.MaxValue);
                     }
                     else
                     {

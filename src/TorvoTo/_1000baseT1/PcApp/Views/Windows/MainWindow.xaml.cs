@@ -40,8 +40,8 @@ namespace TorvoTo._1000baseT1.PcApp.Views.Windows
         {
             // Owner keeps the dialog above the main window. ShowDialog blocks until the dialog is
             // closed.
-            var AboutWindow = new AboutWindow { Owner = this };
-            AboutWindow.ShowDialog();
+            var aboutWindow = new AboutWindow { Owner = this };
+            aboutWindow.ShowDialog();
         }
     }
 }
