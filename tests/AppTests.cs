@@ -103,7 +103,6 @@ namespace Tests
     /// </summary>
     public class AppTests
     {
-        // P1, P11
         [Fact]
         public void SavedSelectionsAreRestoredAtTheNextStart()
         {
@@ -129,7 +128,7 @@ namespace Tests
             Assert.DoesNotContain(restored.LogMessages, message => message.Error);
         }
 
-        // P2, over CAN
+        // Over CAN.
         [Fact]
         public void ConnectReadsTheDeviceAndDisconnectResetsTheView()
         {
@@ -168,7 +167,6 @@ namespace Tests
             }
         }
 
-        // P3
         [Fact]
         public void PeriodicStatusShowsTheLinks()
         {
@@ -193,7 +191,6 @@ namespace Tests
             Assert.Equal("3 dB", quality.CableInsertionLoss);
         }
 
-        // P4
         [Fact]
         public void ConfigurationOverrideIsWrittenReadBackSavedAndReleased()
         {
@@ -222,7 +219,6 @@ namespace Tests
             Assert.Equal(MasterSlaveSelection.Master, configuration.MasterSlaveSelection);
         }
 
-        // P5
         [Fact]
         public void TestModesReachTheDevice()
         {
@@ -236,7 +232,6 @@ namespace Tests
             Helpers.WaitUntil(() => app.Device.TestMode100 == 4 && app.Device.TestMode1000 == 7);
         }
 
-        // P6
         [Fact]
         public void CableTestsReportTheirResults()
         {
@@ -259,7 +254,6 @@ namespace Tests
             Assert.Equal(CableTestResult.Failed, quality.T1000CableTestResultPairD);
         }
 
-        // P7
         [Fact]
         public void RegistersAreReadByDeviceAndAddressOrNumber()
         {
@@ -280,7 +274,6 @@ namespace Tests
             Assert.Equal("0x0141", registers.T1000RegisterValue);
         }
 
-        // P8
         [Fact]
         public void CanChannelIsConfiguredStartedStoppedSavedLoadedAndReset()
         {
@@ -327,7 +320,6 @@ namespace Tests
             Assert.True(channel.RXEcho);
         }
 
-        // P9
         [Fact]
         public void TransmittedReceivedAndErrorFramesAreListed()
         {
@@ -361,7 +353,6 @@ namespace Tests
             Assert.Equal(("123", "Rx", 3, "01 02 03 ", ""), (frames[2].Id, frames[2].Direction, (int)frames[2].DLC, frames[2].Data, frames[2].Flags));
         }
 
-        // P10
         [Fact]
         public void DeviceErrorsAreLoggedAndAStoppedChannelIsStarted()
         {

@@ -19,7 +19,7 @@ namespace Tests
         private static KvaserCanInterface Channel(int id) =>
             new KvaserInterfaceFactory().GetInterfaces().Cast<KvaserCanInterface>().ElementAt(id);
 
-        // D1: 0x02, the ID, the length (1 or 2 bytes), the data, the checksum (the sum of ID,
+        // 0x02, the ID, the length (1 or 2 bytes), the data, the checksum (the sum of ID,
         // length and data bytes), 0x03; the same frame sent back is read as a reply, also when it
         // comes a byte at a time for longer than 500 ms, and a frame whose checksum does not
         // match is dropped.
@@ -59,7 +59,6 @@ namespace Tests
             Assert.False(port.IsConnected);
         }
 
-        // D2
         [Fact]
         public void CanCommandArrivesAsResponseAtSwappedIds()
         {
@@ -135,7 +134,6 @@ namespace Tests
             FirmwareMinor = 2
         };
 
-        // D3
         [Fact]
         public void AttemptFlashUploadsEveryLineToAMatchingDevice()
         {
@@ -209,7 +207,7 @@ namespace Tests
             }
         }
 
-        // D4: the rules that flashing does not reach.
+        // The rules that flashing does not reach.
         [Fact]
         public void MsfPackageRules()
         {
@@ -261,7 +259,6 @@ namespace Tests
             }
         }
 
-        // D5
         [Fact]
         public void ConnectorListsRatesAndChannelsAndConnects()
         {
