@@ -93,7 +93,7 @@ namespace Driver
             else
             {
                 DataReceived?.Invoke(this,
-                    new DataEventArgs((MessageID)0x00, cf.Data, (long)cf.Timestamp.TotalMilliseconds, frame.Identifier, frame.IsErrorFrame));
+                    new DataEventArgs(0, cf.Data, (long)cf.Timestamp.TotalMilliseconds, frame.Identifier, frame.IsErrorFrame));
             }
         }
 

@@ -37,7 +37,7 @@ namespace Driver
             return names;
         }
 
-        public static bool GetBit(this byte b, byte bit) => (((byte)1 << bit) & b) != 0;
+        public static bool GetBit(this byte b, byte bit) => ((1 << bit) & b) != 0;
 
         public static T[] SubArray<T>(this T[] data, int index, int length)
         {
