@@ -59,10 +59,10 @@ namespace Driver.LIN
                 {
                     // Reset before sending so the delay is always counted from this frame.
                     delayTick = 0;
-                    var tb = ScheduleTable.Items[ScheduleTable.CurrentIndex];
-                    Transmit(tb.Frame);
-                    previousScheduleItem = tb;
-                    FrameSent?.Invoke(tb.Frame.Id, tb.Frame.Data);
+                    var scheduleItem = ScheduleTable.Items[ScheduleTable.CurrentIndex];
+                    Transmit(scheduleItem.Frame);
+                    previousScheduleItem = scheduleItem;
+                    FrameSent?.Invoke(scheduleItem.Frame.Id, scheduleItem.Frame.Data);
                     // Wraps to zero, so the schedule repeats for as long as IsSending stays true
                     // and Items is not empty.
                     if (++ScheduleTable.CurrentIndex >= ScheduleTable.Items.Count)
