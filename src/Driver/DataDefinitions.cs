@@ -253,7 +253,7 @@ namespace Driver
         Channel2 = 0x02,
     }
 
-    #endregion Devide IDs
+    #endregion Device IDs
 
     #region Flags
 
